@@ -1,0 +1,9 @@
+/*
+ * Holds one inspector flag, useMultipliers, for the ritual bases.
+ */
+using UnityEngine;
+
+public class RitualBaseManager : MonoBehaviour
+{
+	public bool useMultipliers;
+}
