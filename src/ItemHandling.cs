@@ -318,7 +318,7 @@ public class ItemHandling : MonoBehaviour
 			// Only an item still in the Carried state is offered, and the base decides the
 			// outcome. NULL means refused and the player keeps it. Bomb leaves the object alone;
 			// Snitch destroys it without respawning. Any other result destroys and respawns it,
-			// and Sacrifice.Item also completes this player's arrow tutorial.
+			// and Sacrifice.OwnScore also completes this player's arrow tutorial.
 			if (carriedItem.Item.State == ItemState.Carried)
             {
                 bool ability = id.Skills.Check(id.Skills.Sabotaging, inTutorial);
@@ -332,7 +332,7 @@ public class ItemHandling : MonoBehaviour
                         if (sacrifice != Sacrifice.Snitch)
                         {
                             ItemUtils.InitialiseItemAlgorithm(carriedItem.SpawnZone, ItemState.Stationary);
-                            if (sacrifice == Sacrifice.Item)
+                            if (sacrifice == Sacrifice.OwnScore)
                             {
                                 if (tutArrowManager != null)
                                 {

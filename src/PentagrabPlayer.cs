@@ -53,6 +53,8 @@ public class PentagrabPlayer : MonoBehaviour
         // The tutorial flag comes from a case-sensitive match of "tutorial" in the loaded scene's
         // name.
         bool tutorial = Application.loadedLevelName.Contains("tutorial");
+        controls = new ControlSchemes();
+        SetControlConfiguration();
         playerID = new PlayerID(colour, number, Ltrigger, Rtrigger, tutorial, PlayerControlType());
         initialised = true;
     }
@@ -97,7 +99,7 @@ public class PentagrabPlayer : MonoBehaviour
     {
         if(data != null)
         {
-            if (data.ControlConfigs[number] == ControlConfiguration.Keyboard)
+            if (data.ControlConfigs[number] == ControlType.Keyboard)
             {
                 KeyboardConfig();
             }

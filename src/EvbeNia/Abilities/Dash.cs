@@ -22,7 +22,7 @@ namespace EvbeNia.Abilities
             playerID = _id;
             // Only keyboard and mouse players get a key; gamepad players are read from the B
             // button in CheckInput.
-            if (playerID.ControlType == ControlType.KeyboardAndMouse)
+            if (playerID.ControlType == ControlType.Keyboard)
             {
                 abilityKey = _id.ActionKeys[ButtonIndices.Dash];
             }
@@ -58,7 +58,7 @@ namespace EvbeNia.Abilities
         protected override bool CheckInput()
         {
             bool returnVal;
-            if (playerID.ControlType == ControlType.KeyboardAndMouse)
+            if (playerID.ControlType == ControlType.Keyboard)
             {
                 // The keyboard triggers only on the frame the key goes down, while the gamepad
                 // reports true every frame B is held.

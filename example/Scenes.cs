@@ -1,0 +1,93 @@
+// The build's scenes in build order, and the project's prefabs and physics settings.
+using UnityEngine;
+using UnityEngine.UI;
+using static Build;
+
+public static partial class Scenes
+{
+	public static void Register()
+	{
+		Host.Scene("menuScene", MenuScene);
+		Host.Scene("Instructions", Instructions);
+	}
+
+	static int Index(string scene) => System.Linq.Enumerable.ToList(Host.Scenes).IndexOf(scene);
+
+	static void MenuScene()
+	{
+		var camera = Obj("Main Camera");
+		camera.tag = "MainCamera";
+		Add<Camera>(camera);
+		var store = Obj("StoreData");
+		store.tag = "StoreData";
+		Add<StoreData>(store);
+		Add<SceneFade>(Obj("SceneFade"), "fadeTexture", Texture("FadeTexture"));
+
+		var canvas = UI("Canvas", null);
+		Add<Canvas>(canvas);
+		var tutorial = UI("MenuTutorial", canvas);
+		Add<Image>(tutorial);
+		var menu = Add<Menu>(Obj("Menu"), "highlightAud", "event:/UI/Highlight", "selectAud", "event:/UI/Select",
+			"menuSoundtrackAud", "event:/Music/Menu", "tutorial", tutorial, "tutorialSprites", Sprites("TUT_1", "TUT_2", "TUT_3"));
+		tutorial.SetActive(false);
+		MenuButton(tutorial, "Skip_button", menu, menu.SkipTutorial);
+
+		MenuButton(canvas, "Play_button", menu, () => menu.LoadSceneWrapper(Index("(2) Catacombs")));
+		MenuButton(canvas, "PlayTutorial_button", menu, () => menu.LoadSceneWrapperTutorial(Index("(2) Catacombs")));
+		MenuButton(canvas, "Instructions_button", menu, () => menu.LoadSceneWrapper(Index("Instructions")));
+		MenuButton(canvas, "Quit_button", menu, menu.CloseGame);
+
+		var options = UI("Options_panel", canvas);
+		MenuButton(canvas, "Options_button", menu, () => menu.ToggleUIDisplay(options));
+		MenuButton(options, "Res720_button", menu, () => menu.SetResolution(1280, 720));
+		MenuButton(options, "Res1080_button", menu, () => menu.SetResolution(1920, 1080));
+		options.SetActive(false);
+		var credits = UI("Credits_panel", canvas);
+		MenuButton(canvas, "Credits_button", menu, () => menu.ShowUIDisplay(credits));
+		MenuButton(credits, "CreditsBack_button", menu, () => menu.HideUIDisplay(credits));
+		credits.SetActive(false);
+
+		var controlMenu = UI("ControlMenu", canvas);
+		for (int i = 0; i < 4; i++)
+		{
+			var widget = UI("P" + (i + 1) + "_Control", controlMenu, -300 + 200 * i, 0);
+			var config = Add<ChangeControlConfig>(widget, "player", (EvbeNia.PlayerType)i, "controlTypeSprites", Sprites("ICON_Controller", "ICON_Keyboard"));
+			Add<Image>(UI("ControlTypeDisplay", widget));
+			Add<Button>(widget).onClick.AddListener(config.ToggleControlConfig);
+		}
+		Add<BackButton>(UI("Back_button", controlMenu));
+		var controls = UI("Controls_button", canvas);
+		Add<Image>(controls);
+		Add<ButtonPulsate>(controls);
+		Add<ControlsButton>(controls).ControlMenu = controlMenu;
+
+		Add<Image>(UI("LoadingAnim", canvas));
+	}
+
+	// A menu button: it pulses while hovered or selected, plays the highlight sound on hover, and
+	// its click plays the select sound and then does its job.
+	static Button MenuButton(GameObject parent, string name, Menu menu, UnityEngine.Events.UnityAction click)
+	{
+		var g = UI(name, parent);
+		Add<Image>(g);
+		Add<ButtonPulsate>(g);
+		Add<PointerEvents>(g).pointerEnter.AddListener(menu.Highlighted);
+		var button = Add<Button>(g);
+		button.onClick.AddListener(menu.Selected);
+		button.onClick.AddListener(click);
+		return button;
+	}
+
+	static void Instructions()
+	{
+		var camera = Obj("Main Camera");
+		camera.tag = "MainCamera";
+		Add<Camera>(camera);
+		Add<SceneFade>(Obj("SceneFade"), "fadeTexture", Texture("FadeTexture"));
+		var canvas = UI("Canvas", null);
+		Add<Canvas>(canvas);
+		Add<Image>(UI("Section1", canvas));
+		Add<Image>(UI("Section2", canvas));
+		Add<TutorialManager>(Obj("TutorialManager")).nextLevel = "(2) Catacombs";
+	}
+}
