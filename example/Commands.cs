@@ -79,11 +79,13 @@ public static class Commands
 		return string.Join("\n", lines);
 	}
 
+	static readonly string[] Hidden = { "go", "awoken", "started", "destroyed", "parentT", "children", "localRot", "seq" };
+
 	static System.Collections.Generic.IEnumerable<(string name, string value)> Fields(object o)
 	{
 		for (var t = o.GetType(); t != null && t != typeof(Component); t = t.BaseType)
 			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (!f.Name.Contains('<') && !f.IsNotSerialized && f.Name != "parentT" && f.Name != "localRot")
+				if (!f.Name.Contains('<') && !Hidden.Contains(f.Name))
 					yield return (f.Name, Format(f.GetValue(o)));
 	}
 

@@ -7,15 +7,22 @@ public static partial class Scenes
 {
 	public static void Register()
 	{
+		PhysicsSettings();
+		RoundPrefabs();
 		Host.Scene("menuScene", MenuScene);
+		Host.Scene("(2) Catacombs", () => Round(Catacombs, roundSystem: true));
+		Host.Scene("Linear(Top-Bottom)Layout", () => Round(Linear, roundSystem: false));
 		Host.Scene("Instructions", Instructions);
 	}
+
+	static readonly Vector2[] Catacombs = { new Vector2(-7.5f, 2), new Vector2(7.5f, 2), new Vector2(-7.5f, -3.8f), new Vector2(7.5f, -3.8f) };
+	static readonly Vector2[] Linear = { new Vector2(-4.5f, 2.5f), new Vector2(4.5f, 2.5f), new Vector2(-4.5f, -4.2f), new Vector2(4.5f, -4.2f) };
 
 	static int Index(string scene) => System.Linq.Enumerable.ToList(Host.Scenes).IndexOf(scene);
 
 	static void MenuScene()
 	{
-		var camera = Obj("Main Camera");
+		var camera = Obj("MainCamera");
 		camera.tag = "MainCamera";
 		Add<Camera>(camera);
 		var store = Obj("StoreData");
@@ -80,7 +87,7 @@ public static partial class Scenes
 
 	static void Instructions()
 	{
-		var camera = Obj("Main Camera");
+		var camera = Obj("MainCamera");
 		camera.tag = "MainCamera";
 		Add<Camera>(camera);
 		Add<SceneFade>(Obj("SceneFade"), "fadeTexture", Texture("FadeTexture"));
