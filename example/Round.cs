@@ -9,11 +9,16 @@ public static partial class Scenes
 {
 	static readonly Color[] PlayerColours = { new Color(0.2f, 0.8f, 0.2f), new Color(0.9f, 0.2f, 0.2f), new Color(0.2f, 0.4f, 0.9f), new Color(0.6f, 0.2f, 0.8f) };
 
-	// The project's layer collision matrix: a base's trigger meets only the players' deposit boxes.
+	// The project's layer collision matrix: a base's or the door's trigger meets only the players'
+	// deposit boxes.
 	static void PhysicsSettings()
 	{
 		foreach (var layer in new[] { "Default", "Player", "Steal", "Item", "Base" })
+		{
 			Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Base"), LayerMask.NameToLayer(layer));
+			Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Door"), LayerMask.NameToLayer(layer));
+		}
+		Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Door"), LayerMask.NameToLayer("Door"));
 	}
 
 	static void RoundPrefabs()
@@ -60,7 +65,7 @@ public static partial class Scenes
 		{
 			var burst = Obj("PointsBurst");
 			Add<PointsUI>(burst, "ambienceAud", "event:/UI/PointsAmbience", "impactAud", "event:/UI/PointsImpact");
-			Particles("Flight", burst);
+			Add<RotatePointParticles>(Particles("Flight", burst).gameObject, "speed", 720f);
 			Particles("Impact", burst, loop: false, duration: 0.5f);
 			Add<TrailRenderer>(Obj("Trail", burst));
 			return burst;
@@ -95,6 +100,7 @@ public static partial class Scenes
 			Add<UnityStandardAssets.ImageEffects.Grayscale>(camera).enabled = false;
 			Add<Camera>(Obj("SecondaryCamera", camera));
 			Add<CameraFunctionality>(camera);
+			Add<AspectUtility>(camera);
 		}
 		return camera;
 	}
@@ -216,6 +222,7 @@ public static partial class Scenes
 		Obj("ItemHold", player, 0, 0.9f);
 		Add<SpriteRenderer>(Obj("Ready", player, 0, 1.5f), "sprite", Sprite("READY")).gameObject.SetActive(false);
 		Add<Light>(Obj("PlayerLight", player), "range", 3f, "color", PlayerColours[number]);
+		Add<ZLayering>(player);
 		var dust = Particles("DustCloud", player);
 		Add<DustCloud>(dust.gameObject, "bodySprite", body);
 		Add<DashCloud>(Particles("DashCloud", player).gameObject);
@@ -274,5 +281,27 @@ public static partial class Scenes
 		Add<Text>(UI("Label", checks), "text", "Press A");
 		Add<Text>(UI("Countdown", checks, 0, -400));
 		Add<TutorialPanel>(panel, "panels", panels, "acceptAud", "event:/UI/Accept", "newPanelAud", "event:/UI/NewPanel", "endAud", "event:/UI/TutorialEnd");
+	}
+}
+
+public static partial class Scenes
+{
+	static void Catacombs()
+	{
+		Round(CatacombsBases, roundSystem: true);
+		Add<Light>(Obj("CandleFlame", Add<CandleLight>(Obj("Candle", null, -9, 3)).gameObject));
+	}
+
+	// The top and bottom layout: its bases and zones go round, a goat chases the leader, and a
+	// label hangs over the first player.
+	static void LinearLayout()
+	{
+		Round(LinearBases, roundSystem: false);
+		Add<RotateItemBase>(GameObject.Find("SpawnZones"), "rotateBases", true, "xRadius", 3.5f, "yRadius", 1.5f);
+		Add<BaseRotation>(Obj("BaseRotation"));
+		var goat = Obj("ExplosiveGoat", null, 0, -1);
+		Add<SpriteRenderer>(goat, "sprite", Sprite("GOAT"));
+		Add<ExplosiveGoat>(goat);
+		Add<AnchorToScreenObject>(UI("Player1Label", GameObject.Find("Canvas")), "anchor", GameObject.Find("Player1"), "offset", new Vector2(0, 1.5f));
 	}
 }

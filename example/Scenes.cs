@@ -9,14 +9,18 @@ public static partial class Scenes
 	{
 		PhysicsSettings();
 		RoundPrefabs();
+		TutorialPrefabs();
 		Host.Scene("menuScene", MenuScene);
-		Host.Scene("(2) Catacombs", () => Round(Catacombs, roundSystem: true));
-		Host.Scene("Linear(Top-Bottom)Layout", () => Round(Linear, roundSystem: false));
+		Host.Scene("Lobby", Lobby);
+		Host.Scene("tutorial", Tutorial);
+		Host.Scene("(2) Catacombs", Catacombs);
+		Host.Scene("Linear(Top-Bottom)Layout", LinearLayout);
+		Host.Scene("ScoreChart", ScoreChart);
 		Host.Scene("Instructions", Instructions);
 	}
 
-	static readonly Vector2[] Catacombs = { new Vector2(-7.5f, 2), new Vector2(7.5f, 2), new Vector2(-7.5f, -3.8f), new Vector2(7.5f, -3.8f) };
-	static readonly Vector2[] Linear = { new Vector2(-4.5f, 2.5f), new Vector2(4.5f, 2.5f), new Vector2(-4.5f, -4.2f), new Vector2(4.5f, -4.2f) };
+	static readonly Vector2[] CatacombsBases = { new Vector2(-7.5f, 2), new Vector2(7.5f, 2), new Vector2(-7.5f, -3.8f), new Vector2(7.5f, -3.8f) };
+	static readonly Vector2[] LinearBases = { new Vector2(-4.5f, 2.5f), new Vector2(4.5f, 2.5f), new Vector2(-4.5f, -4.2f), new Vector2(4.5f, -4.2f) };
 
 	static int Index(string scene) => System.Linq.Enumerable.ToList(Host.Scenes).IndexOf(scene);
 
@@ -25,6 +29,11 @@ public static partial class Scenes
 		var camera = Obj("MainCamera");
 		camera.tag = "MainCamera";
 		Add<Camera>(camera);
+		Add<FixAspectRatio>(camera);
+		Add<FPSDisplay>(Obj("FPSDisplay"));
+		var pig = Obj("PigExplosion", Obj("Pig", null, 3, -2));
+		Add<PigExplode>(pig);
+		for (int i = 0; i < 2; i++) Particles("Burst" + i, pig, loop: false, duration: 1 + i);
 		var store = Obj("StoreData");
 		store.tag = "StoreData";
 		Add<StoreData>(store);
@@ -41,6 +50,8 @@ public static partial class Scenes
 
 		MenuButton(canvas, "Play_button", menu, () => menu.LoadSceneWrapper(Index("(2) Catacombs")));
 		MenuButton(canvas, "PlayTutorial_button", menu, () => menu.LoadSceneWrapperTutorial(Index("(2) Catacombs")));
+		MenuButton(canvas, "Tutorial_button", menu, () => menu.LoadSceneWrapperTutorial(Index("tutorial")));
+		MenuButton(canvas, "Lobby_button", menu, () => menu.LoadSceneWrapperTutorial(Index("Lobby")));
 		MenuButton(canvas, "Instructions_button", menu, () => menu.LoadSceneWrapper(Index("Instructions")));
 		MenuButton(canvas, "Quit_button", menu, menu.CloseGame);
 
@@ -68,7 +79,9 @@ public static partial class Scenes
 		Add<ButtonPulsate>(controls);
 		Add<ControlsButton>(controls).ControlMenu = controlMenu;
 
-		Add<Image>(UI("LoadingAnim", canvas));
+		var loading = UI("LoadingAnim", canvas);
+		Add<Image>(loading);
+		Add<RotateUI>(loading, "rotationSpeed", 180f);
 	}
 
 	// A menu button: it pulses while hovered or selected, plays the highlight sound on hover, and
@@ -93,8 +106,16 @@ public static partial class Scenes
 		Add<SceneFade>(Obj("SceneFade"), "fadeTexture", Texture("FadeTexture"));
 		var canvas = UI("Canvas", null);
 		Add<Canvas>(canvas);
-		Add<Image>(UI("Section1", canvas));
+		var sprite = Sprite("INSTRUCTIONS_1");
+		sprite.texture = new Texture2D { name = "INSTRUCTIONS_1", texWidth = 1920, texHeight = 1080 };
+		var section = UI("Section1", canvas);
+		((RectTransform)section.transform).sizeDelta = new Vector2(1600, 1000);
+		Add<Image>(section, "sprite", sprite);
+		Add<AnchorToPreservedAspect>(UI("Bar", section), "sizeRect", new Rect(-400, -100, 800, 200));
 		Add<Image>(UI("Section2", canvas));
 		Add<TutorialManager>(Obj("TutorialManager")).nextLevel = "(2) Catacombs";
+		Add<MoviePlay>(Obj("Movie"), "movie", new MovieTexture { name = "INSTRUCTIONS_MOVIE" });
+		Add<SpriteRenderer>(Obj("CountDownSprite", null, 0, 2));
+		Add<OnGameLoad>(Obj("GameLoad"), "countdownSprites", Sprites("COUNTDOWN_3", "COUNTDOWN_2", "COUNTDOWN_1", "COUNTDOWN_GO"));
 	}
 }

@@ -37,8 +37,8 @@ public class BaseRotation : MonoBehaviour {
 	
 		for(int i = 0; i < 4; i++)
 		{
-			// The per-frame step is one sixtieth of the vector from the base to nodes[i].
-			distances[i] = (nodes[i] - ritualBases[i].transform.position) / 60;
+			// The per-frame step is one sixtieth of the vector from the base to the node it heads for.
+			distances[i] = (nodes[pathState[i]] - ritualBases[i].transform.position) / 60;
 		}
 
 	}
@@ -59,6 +59,7 @@ public class BaseRotation : MonoBehaviour {
 				{
 					pathState[i] = 0;
 				}
+				distances[i] = (nodes[pathState[i]] - ritualBases[i].transform.position) / 60;
 			}
 		}
 	}

@@ -91,6 +91,7 @@ public class GameState : MonoBehaviour
 	GameObject tutorialTextParent;
 	RectTransform tutorialTextTransform;
 	Text tutorialText;
+	TutorialLobbyEvents lobbyEvents;
 	EndRoundConfetti confettiManager;
 	GameObject loadingAnim;
 	
@@ -188,6 +189,13 @@ public class GameState : MonoBehaviour
 			}
 			
 			timerDisplay = GameObject.Find("Time").GetComponent<Text>();
+		}
+		else
+		{
+			lobbyEvents = new TutorialLobbyEvents(tickObjects, this);
+			tutorialTextParent = GameObject.Find("TutorialTextParent");
+			tutorialText = tutorialTextParent.GetComponentInChildren<Text>();
+			tutorialTextTransform = tutorialText.GetComponent<RectTransform>();
 		}
 		
 		confettiManager = FindObjectOfType<EndRoundConfetti>();
@@ -431,6 +439,18 @@ public class GameState : MonoBehaviour
 			{
 				if(spawnBombs)
 					StartCoroutine(SpawnBombInItems());
+			}
+		}
+
+		if(lobbyEvents != null)
+		{
+			lobbyEvents.AllScored = lobbyEvents.CheckIfAllTrue(lobbyEvents.Scored);
+			lobbyEvents.AllSabotaged = lobbyEvents.CheckIfAllTrue(lobbyEvents.Sabotaged);
+			tutorialText.text = lobbyEvents.UpdateTutorialStages();
+			if(lobbyEvents.TutorialOver)
+			{
+				StartCoroutine(ExitTutorial());
+				lobbyEvents = null;
 			}
 		}
 
@@ -919,6 +939,7 @@ public class GameState : MonoBehaviour
 	public List<PentagrabPlayer> Players { get { return players; } }
 	public bool InLobby { get{ return inLobby; } set { inLobby = value; } }
 	public Text TutorialText { get { return tutorialText; } set { tutorialText = value; } }
+	public TutorialLobbyEvents LobbyEvents { get { return lobbyEvents; } }
 	/// <summary>
 	/// Outside code sets this to 3 to release WaitForTutorial and start the countdown.
 	/// </summary>

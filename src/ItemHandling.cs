@@ -323,6 +323,12 @@ public class ItemHandling : MonoBehaviour
             {
                 bool ability = id.Skills.Check(id.Skills.Sabotaging, inTutorial);
                 Sacrifice sacrifice = ritualBase.ReceiveItem(carriedItem, id, ability);
+                TutorialLobbyEvents lobbyEvents = FindObjectOfType<GameState>().LobbyEvents;
+                if (lobbyEvents != null && (sacrifice == Sacrifice.OwnScore && !lobbyEvents.AllScored ||
+                    sacrifice == Sacrifice.Sabotage && lobbyEvents.AllScored && ritualBase.PlayerID != id))
+                {
+                    lobbyEvents.UpdateTutorialProgress(id.Number);
+                }
                 if (sacrifice != Sacrifice.NULL)
                 {
                     holdingItem = false;
@@ -398,6 +404,8 @@ public class ItemHandling : MonoBehaviour
             collider.gameObject.transform.parent = transform;
 
             GrabItem(collider.GetComponent<ItemPrefab>(), false);
+            if (tutArrowManager != null && itemPrefab.NeededByArrow == id.Number)
+                tutArrowManager.TutorialArrowPhase[id.Number] = 1;
             FMODUnity.RuntimeManager.PlayOneShot(itemPrefab.PickupAud, this.transform.position);
 		}
 	}

@@ -19,7 +19,10 @@ public class SpawnItems : MonoBehaviour
     {
         itemList = new List<GameObject>();
         spawnZones = GameObject.Find("SpawnZones");
-        PopulateZones();
+        if (oneOfEach)
+            PopulateTutorialZones();
+        else
+            PopulateZones();
     }
 
     private void PopulateZones()

@@ -287,7 +287,7 @@ namespace UnityEngine
 
 	public static class LayerMask
 	{
-		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Wall", "SnitchWall", "Steal", "Player", "Item", "Base", "Deposit" };
+		static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Wall", "SnitchWall", "Steal", "Player", "Item", "Base", "Deposit", "Door" };
 		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
 	}
 

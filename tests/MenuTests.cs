@@ -26,6 +26,8 @@ public class MenuTests
 		Assert.False(UseTutorial.withTutorial);
 		Assert.True(Obj("LoadingAnim").activeSelf);
 		Assert.True(Logged("Sound: stop event:/Music/Menu"));
+		Run("frames 60");
+		Assert.True(Logged("Scene: loaded (2) Catacombs"));
 	}
 
 	[Fact]
@@ -112,6 +114,6 @@ public class MenuTests
 		Assert.True(Obj("Section2").activeSelf);
 		Assert.False(Logged("(2) Catacombs"));
 		Run("frames 481");
-		Assert.True(Logged("(2) Catacombs"));
+		Assert.True(Logged("Scene: loaded (2) Catacombs"));
 	}
 }

@@ -10,8 +10,8 @@ static class Play
 {
 	public static void Start(string scene)
 	{
-		Host.Reset(typeof(Menu).Assembly);
 		Scenes.Register();
+		Host.Reset(typeof(Menu).Assembly);
 		Host.Load(scene);
 	}
 
