@@ -89,12 +89,14 @@ public static partial class Scenes
 		return system;
 	}
 
+	// The main camera, and the scene fade that every scene has.
 	static GameObject Camera(bool roundCamera)
 	{
 		var camera = Obj("MainCamera");
 		camera.tag = "MainCamera";
 		camera.transform.localPosition = new Vector3(0, 0, -10);
 		Add<Camera>(camera);
+		Add<SceneFade>(Obj("SceneFade"), "fadeTexture", Texture("FadeTexture"));
 		if (roundCamera)
 		{
 			Add<UnityStandardAssets.ImageEffects.Grayscale>(camera).enabled = false;
@@ -115,7 +117,6 @@ public static partial class Scenes
 			"spawnBombsFromMultiplier", true, "inLobby", inLobby);
 		Add<ControllerRumble>(master);
 		Camera(true);
-		Add<SceneFade>(Obj("SceneFade"), "fadeTexture", Texture("FadeTexture"));
 
 		var lights = Obj("Lights");
 		Add<ChangeLightColour>(lights, "_potentialColours", PlayerColours);

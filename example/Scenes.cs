@@ -26,10 +26,7 @@ public static partial class Scenes
 
 	static void MenuScene()
 	{
-		var camera = Obj("MainCamera");
-		camera.tag = "MainCamera";
-		Add<Camera>(camera);
-		Add<FixAspectRatio>(camera);
+		Add<FixAspectRatio>(Camera(false));
 		Add<FPSDisplay>(Obj("FPSDisplay"));
 		var pig = Obj("PigExplosion", Obj("Pig", null, 3, -2));
 		Add<PigExplode>(pig);
@@ -37,7 +34,6 @@ public static partial class Scenes
 		var store = Obj("StoreData");
 		store.tag = "StoreData";
 		Add<StoreData>(store);
-		Add<SceneFade>(Obj("SceneFade"), "fadeTexture", Texture("FadeTexture"));
 
 		var canvas = UI("Canvas", null);
 		Add<Canvas>(canvas);
@@ -100,10 +96,7 @@ public static partial class Scenes
 
 	static void Instructions()
 	{
-		var camera = Obj("MainCamera");
-		camera.tag = "MainCamera";
-		Add<Camera>(camera);
-		Add<SceneFade>(Obj("SceneFade"), "fadeTexture", Texture("FadeTexture"));
+		Camera(false);
 		var canvas = UI("Canvas", null);
 		Add<Canvas>(canvas);
 		var sprite = Sprite("INSTRUCTIONS_1");

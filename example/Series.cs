@@ -8,7 +8,6 @@ public static partial class Scenes
 	static void ScoreChart()
 	{
 		Camera(false);
-		Add<SceneFade>(Obj("SceneFade"), "fadeTexture", Texture("FadeTexture"));
 		var canvas = UI("Canvas", null);
 		Add<Canvas>(canvas);
 		var chart = UI("ScoreChart", canvas);
