@@ -1,5 +1,6 @@
 // The round scenes for four players and the prefabs they spawn, laid out as the scripts look
-// them up. The canvas is in world space at 1/100 scale, as a camera-space canvas would be.
+// them up. The canvas is in world space and fills the camera's view, as a camera-space canvas
+// would: 1080 canvas units span the camera's 10 units of height.
 using EvbeNia;
 using UnityEngine;
 using UnityEngine.UI;
@@ -138,7 +139,7 @@ public static partial class Scenes
 		for (int i = 0; i < 4; i++) players[i] = Player(i, bases[i] + new Vector2(bases[i].x < 0 ? 2.5f : -2.5f, 0));
 
 		var canvas = UI("Canvas", null);
-		canvas.transform.localScale = new Vector3(0.01f, 0.01f, 1);
+		canvas.transform.localScale = new Vector3(10f / 1080, 10f / 1080, 1);
 		((RectTransform)canvas.transform).sizeDelta = new Vector2(1920, 1080);
 		Add<Canvas>(canvas);
 		var scores = UI("ScoreDisplays", canvas, 0, 500);

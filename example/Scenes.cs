@@ -109,6 +109,6 @@ public static partial class Scenes
 		Add<TutorialManager>(Obj("TutorialManager")).nextLevel = "(2) Catacombs";
 		Add<MoviePlay>(Obj("Movie"), "movie", new MovieTexture { name = "INSTRUCTIONS_MOVIE" });
 		Add<SpriteRenderer>(Obj("CountDownSprite", null, 0, 2));
-		Add<OnGameLoad>(Obj("GameLoad"), "countdownSprites", Sprites("COUNTDOWN_3", "COUNTDOWN_2", "COUNTDOWN_1", "COUNTDOWN_GO"));
+		Add<OnGameLoad>(Obj("GameLoad"), "countdownSprites", Sprites("COUNTDOWN_1", "COUNTDOWN_2", "COUNTDOWN_3", "COUNTDOWN_GO"));
 	}
 }
