@@ -88,15 +88,26 @@ namespace UnityEngine
 		{
 			if (building || c.go.template || !(c is MonoBehaviour b) || b.awoken) return;
 			b.awoken = true;
+			startsPending = true;
 			Send(b, "Awake");
 		}
-		internal static void AwakeObject(GameObject g) { foreach (var c in g.components.ToList()) AwakeComponent(c); }
+		internal static void AwakeObject(GameObject g)
+		{
+			startsPending = true;
+			foreach (var c in g.components.ToList()) AwakeComponent(c);
+		}
 
+		// Start runs before a script's first FixedUpdate or Update, once it is awake and enabled.
+		static bool startsPending;
 		static void CallStarts()
 		{
-			List<MonoBehaviour> pending;
-			while ((pending = Behaviours().Where(b => b.awoken && !b.started && b.enabled).ToList()).Count > 0)
-				foreach (var b in pending) { b.started = true; Send(b, "Start"); }
+			while (startsPending)
+			{
+				var pending = Behaviours().Where(b => b.awoken && !b.started).ToList();
+				startsPending = false;
+				foreach (var b in pending.Where(b => b.enabled || FindMethod(b.GetType(), "Start", 0) == null)) { b.started = true; Send(b, "Start"); }
+				if (pending.Any(b => !b.started)) { startsPending = true; break; }
+			}
 		}
 
 		// ---- coroutines ----

@@ -72,21 +72,16 @@ namespace UnityEngine
 			else { ignoredLayers.Remove((layer1, layer2)); ignoredLayers.Remove((layer2, layer1)); }
 		}
 
-		internal static bool Overlap(Collider2D a, Collider2D b)
+		internal static bool Overlap(Collider2D a, Collider2D b) => Overlap(a is CircleCollider2D, a.Center, a.Extents, b is CircleCollider2D, b.Center, b.Extents);
+
+		// A circle's extents are its radius on both axes.
+		static bool Overlap(bool circleA, Vector2 ca, Vector2 ea, bool circleB, Vector2 cb, Vector2 eb)
 		{
-			Vector2 ca = a.Center, cb = b.Center;
-			if (a is CircleCollider2D && b is CircleCollider2D)
-				return Vector2.Distance(ca, cb) < ((CircleCollider2D)a).Radius + ((CircleCollider2D)b).Radius;
-			if (a is BoxCollider2D && b is BoxCollider2D)
-			{
-				Vector2 ea = a.Extents, eb = b.Extents;
-				return Math.Abs(ca.x - cb.x) < ea.x + eb.x && Math.Abs(ca.y - cb.y) < ea.y + eb.y;
-			}
-			var circle = (CircleCollider2D)(a is CircleCollider2D ? a : b);
-			var box = a is BoxCollider2D ? a : b;
-			Vector2 c = circle.Center, bc = box.Center, e = box.Extents;
-			var closest = new Vector2(Math.Clamp(c.x, bc.x - e.x, bc.x + e.x), Math.Clamp(c.y, bc.y - e.y, bc.y + e.y));
-			return Vector2.Distance(c, closest) < circle.Radius;
+			if (circleA && circleB) return Vector2.Distance(ca, cb) < ea.x + eb.x;
+			if (!circleA && !circleB) return Math.Abs(ca.x - cb.x) < ea.x + eb.x && Math.Abs(ca.y - cb.y) < ea.y + eb.y;
+			if (circleB) { (ca, cb) = (cb, ca); (ea, eb) = (eb, ea); }
+			var closest = new Vector2(Math.Clamp(ca.x, cb.x - eb.x, cb.x + eb.x), Math.Clamp(ca.y, cb.y - eb.y, cb.y + eb.y));
+			return Vector2.Distance(ca, closest) < ea.x;
 		}
 
 		static List<Collider2D> Colliders() => Host.Objects.Where(g => g.activeInHierarchy)
@@ -97,16 +92,20 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			var cols = Colliders();
+			var bodies = cols.Select(c => c.Body).ToArray();
+			var centers = cols.Select(c => c.Center).ToArray();
+			var extents = cols.Select(c => c.Extents).ToArray();
 			var now = new List<(Collider2D, Collider2D)>();
 			for (int i = 0; i < cols.Count; i++)
 				for (int j = i + 1; j < cols.Count; j++)
 				{
 					Collider2D a = cols[i], b = cols[j];
 					if (!a.isTrigger && !b.isTrigger) continue;
-					Rigidbody2D ra = a.Body, rb = b.Body;
-					if (ra == null && rb == null || ra != null && ra == rb) continue;
-					if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)) || !Overlap(a, b)) continue;
-					now.Add(a.seq < b.seq ? (a, b) : (b, a));
+					Rigidbody2D ra = bodies[i], rb = bodies[j];
+					if (ReferenceEquals(ra, null) && ReferenceEquals(rb, null) || !ReferenceEquals(ra, null) && ReferenceEquals(ra, rb)) continue;
+					if (ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer))) continue;
+					if (Overlap(a is CircleCollider2D, centers[i], extents[i], b is CircleCollider2D, centers[j], extents[j]))
+						now.Add(a.seq < b.seq ? (a, b) : (b, a));
 				}
 			var before = contacts;
 			contacts = now;
