@@ -152,11 +152,13 @@ public static partial class Scenes
 		for (int i = 0; i < 4; i++)
 		{
 			Add<Text>(UI("Score" + i, scores, -300 + 200 * i, 0), "text", "0");
+			// Each bar spans the strip by its anchors and is narrowed to its share by its size; it is
+			// placed by its left edge.
 			var part = (RectTransform)UI("Bar" + i, bar).transform;
-			part.anchorMin = new Vector2(0.25f * i, 0);
-			part.anchorMax = new Vector2(0.25f * (i + 1), 1);
-			part.sizeDelta = Vector2.zero;
-			part.localPosition = new Vector3(-300 + 200 * i, 0, 0);
+			part.anchorMin = Vector2.zero;
+			part.anchorMax = new Vector2(1, 1);
+			part.sizeDelta = new Vector2(-600, 0);
+			part.localPosition = new Vector3(-400 + 200 * i, 0, 0);
 			Add<Image>(part.gameObject, "color", PlayerColours[i]);
 			Add<Text>(UI("Multiplier" + i, multipliers, bases[i].x * 100, bases[i].y * 100 - 120), "text", "x1");
 			Add<Image>(UI("VictoryDisc" + i, discs), "enabled", false, "color", PlayerColours[i]);

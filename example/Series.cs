@@ -20,6 +20,7 @@ public static partial class Scenes
 			bar.anchorMin = Vector2.zero;
 			bar.anchorMax = new Vector2(1, 1);
 			bar.sizeDelta = Vector2.zero;
+			bar.offsetMax = new Vector2(0, -360);
 			Add<Image>(bar.gameObject, "color", PlayerColours[i]);
 			var cap = (RectTransform)UI("Cap", bar.gameObject).transform;
 			cap.sizeDelta = new Vector2(100, 20);

@@ -33,7 +33,7 @@ public static partial class Scenes
 		var door = Obj("Door", null, 0, 3.2f);
 		door.layer = LayerMask.NameToLayer("Door");
 		Add<SpriteRenderer>(door, "sprite", Sprite("DOOR_Closed"));
-		Add<BoxCollider2D>(door, "size", new Vector2(2, 1), "isTrigger", true);
+		Add<BoxCollider2D>(door, "size", new Vector2(2, 8), "offset", new Vector2(0, 3.5f), "isTrigger", true);
 		var arrows = Obj("Arrows", door);
 		Add<SpriteRenderer>(Obj("ArrowLeft", arrows, -0.6f, 0));
 		Add<SpriteRenderer>(Obj("ArrowRight", arrows, 0.6f, 0));

@@ -144,6 +144,9 @@ public class TutorialArrowManager : MonoBehaviour
     {
         ItemType target = ItemUtils.RitualBases[playerIndex].DesiredItem;
 
+        if (tutorialArrows[playerIndex].TargetObj != null)
+            tutorialArrows[playerIndex].TargetObj.GetComponent<ItemPrefab>().NeededByArrow = -1;
+
         List<ItemPrefab> correctItems = new List<ItemPrefab>();
 
         for (int i = 0; i < ItemUtils.SpawnZones.Count; i++)
@@ -161,11 +164,6 @@ public class TutorialArrowManager : MonoBehaviour
                 }
             }
         }
-
-        // The old claim is released only after the candidates are gathered. The arrow's current
-        // target was still claimed at that point, so it is never picked again by this call.
-        if (tutorialArrows[playerIndex].TargetObj != null)
-            tutorialArrows[playerIndex].TargetObj.GetComponent<ItemPrefab>().NeededByArrow = -1;
 
         if (correctItems.Count > 0)
         {
