@@ -49,6 +49,17 @@ public class RoundTests
 		return item;
 	}
 
+	// Gives the player a zone's item, makes the base want it or not, and puts the player on the base.
+	static void Deliver(int player, int baseNumber, bool wanted)
+	{
+		var item = PickUp(player, Enumerable.Range(0, 6).First(i => Zone(i).ZoneItem != null && Zone(i).ZoneItem.transform.parent == Zone(i).transform));
+		Base(baseNumber).DesiredItem = wanted ? item.Item.Type : (ItemType)(((int)item.Item.Type + 1) % 6);
+		Place(player, Base(baseNumber).transform.position.x, Base(baseNumber).transform.position.y);
+		Run("frames 2");
+		Assert.True(item == null);
+		Place(player, -3 + 2 * player, -4.6f);
+	}
+
 	// Trigger messages come after fixed steps and one frame in six runs none, so a key that a
 	// trigger message reads is pressed on a frame that runs a step.
 	static void PressForTrigger(string key)
@@ -225,7 +236,7 @@ public class RoundTests
 		}
 		Assert.Equal(ItemState.Stationary, item.Item.State);
 		Assert.True(Vector2.Distance(item.transform.position, item.TossTarget) < 0.25f);
-		Assert.True(speeds.Zip(speeds.Skip(1), (a, b) => b < a).Take(speeds.Count - 2).All(x => x), "it slows");
+		Assert.True(speeds.Zip(speeds.Skip(1), (a, b) => b < a).All(x => x), "it slows");
 		Assert.NotEqual(0f, item.transform.eulerAngles.z);
 		Assert.Equal(PlayerState.Normal, Id(0).State);
 
@@ -288,6 +299,8 @@ public class RoundTests
 		Round();
 		var game = Get<GameState>("GameMaster");
 		int zone = Enumerable.Range(0, 6).First(i => Zone(i).ZoneItem.GetComponent<ItemPrefab>().Item.Type == Base(0).DesiredItem);
+		var request = Base(0).transform.Find("RequestedItem").GetComponent<SpriteRenderer>();
+		request.sprite = null; // to see the new request drawn
 		var item = PickUp(0, zone);
 		Place(0, -7.5f, 2);
 		Run("frames 3");
@@ -300,7 +313,7 @@ public class RoundTests
 		Assert.True(Logged("Sound: one-shot event:/Base/Correct"));
 		Assert.Equal(1f, P(0).GetComponent<Animator>().layerWeights[4]);
 		Assert.Equal(255f, Base(0).transform.Find("Mist/MainMist").GetComponent<ParticleSystem>().startColor.g);
-		Assert.EndsWith("_" + Base(0).DesiredItem, Base(0).transform.Find("RequestedItem").GetComponent<SpriteRenderer>().sprite.name);
+		Assert.EndsWith("_" + Base(0).DesiredItem, request.sprite.name);
 		Assert.True(Zone(zone).Occupied && Zone(zone).ZoneItem.GetComponent<ItemPrefab>() != null);
 
 		zone = Enumerable.Range(0, 6).First(i => Zone(i).ZoneItem.GetComponent<ItemPrefab>().Item.Type != Base(1).DesiredItem);
@@ -328,15 +341,11 @@ public class RoundTests
 		for (int i = 0; i < 120 && item.Item.State == ItemState.Tossed; i++) Run("frames 1");
 		var renderer = item.GetComponent<SpriteRenderer>();
 		bool blinkedEarly = false, blinked = false;
-		for (int frame = 1; frame <= 118; frame++)
+		for (int frame = 1; frame <= 298; frame++)
 		{
 			Run("frames 1");
-			blinkedEarly |= renderer.color.a == 0;
-		}
-		for (int frame = 119; frame <= 298; frame++)
-		{
-			Run("frames 1");
-			blinked |= renderer.color.a == 0;
+			if (renderer.color.a == 0 && frame < 119) blinkedEarly = true;
+			else if (renderer.color.a == 0) blinked = true;
 		}
 		Assert.False(blinkedEarly);
 		Assert.True(blinked);
@@ -409,9 +418,9 @@ public class RoundTests
 		Assert.Equal(1, Host.Log.Count(l => l.Contains("event:/Player/Throw")));
 		Run("frames 150");
 		Assert.Equal("XAlert_Ready", alert.sprite.name);
-		Run("axis Horizontal_WASD 1", "key LeftControl", "axis Horizontal_WASD 0");
+		Run("axis Vertical_WASD -1", "key LeftControl", "axis Vertical_WASD 0");
 		Assert.Equal(ItemState.Tossed, second.Item.State);
-		Near(P(0).transform.position + new Vector3(9, 0, 0), second.TossTarget);
+		Near(new Vector3(P(0).transform.position.x, -4.8f, 0), second.TossTarget);
 	}
 
 	[Fact]
@@ -441,17 +450,6 @@ public class RoundTests
 		Deliver(1, 0, false);
 		Assert.Equal(1200, game.Scores[0]);
 		Assert.Equal("x1", Get<Text>("Multiplier0").text);
-	}
-
-	// Gives the player a zone's item, makes the base want it or not, and walks it onto the base.
-	static void Deliver(int player, int baseNumber, bool wanted)
-	{
-		var item = PickUp(player, Enumerable.Range(0, 6).First(i => Zone(i).ZoneItem != null && Zone(i).ZoneItem.transform.parent == Zone(i).transform));
-		Base(baseNumber).DesiredItem = wanted ? item.Item.Type : (ItemType)(((int)item.Item.Type + 1) % 6);
-		Place(player, Base(baseNumber).transform.position.x, Base(baseNumber).transform.position.y);
-		Run("frames 2");
-		Assert.True(item == null);
-		Place(player, -3 + 2 * player, -4.6f);
 	}
 
 	[Fact]
