@@ -18,7 +18,7 @@ namespace UnityEngine
 		internal static Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
 		internal static string pendingLoad;
 		internal static bool quit, building, templating;
-		internal static int frame, stamp;
+		internal static int stamp;
 		internal static float fixedAccumulator;
 		internal static GameObject mouseOver;
 		internal static string ResourcesRoot = FindResources();
@@ -140,7 +140,6 @@ namespace UnityEngine
 		// ---- the frame ----
 		internal static void Frame()
 		{
-			frame++;
 			float dt = 1f / 60f;
 			Time.realtimeSinceStartup += dt;
 			Time.deltaTime = dt * Time.timeScale;
@@ -342,7 +341,7 @@ namespace UnityEngine
 		{
 			foreach (var g in Engine.Live().Where(g => g.transform.parent == null)) g.destroyed = true;
 			Engine.objects.Clear(); Engine.coroutines.Clear(); Engine.pendingDestroy.Clear(); Engine.log.Clear();
-			Engine.pendingLoad = null; Engine.quit = false; Engine.frame = 0; Engine.fixedAccumulator = 0;
+			Engine.pendingLoad = null; Engine.quit = false; Engine.fixedAccumulator = 0;
 			Time.time = Time.realtimeSinceStartup = Time.deltaTime = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f;
 			Input.held.Clear(); Input.down.Clear(); Input.axes.Clear();
 			Screen.width = 1920; Screen.height = 1080;

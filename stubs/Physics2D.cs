@@ -66,10 +66,10 @@ namespace UnityEngine
 		static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
 
 		// The project's layer collision matrix, which the host sets up.
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		public static void IgnoreLayerCollision(int layer1, int layer2)
 		{
-			if (ignore) { ignoredLayers.Add((layer1, layer2)); ignoredLayers.Add((layer2, layer1)); }
-			else { ignoredLayers.Remove((layer1, layer2)); ignoredLayers.Remove((layer2, layer1)); }
+			ignoredLayers.Add((layer1, layer2));
+			ignoredLayers.Add((layer2, layer1));
 		}
 
 		internal static bool Overlap(Collider2D a, Collider2D b) => Overlap(a is CircleCollider2D, a.Center, a.Extents, b is CircleCollider2D, b.Center, b.Extents);

@@ -166,7 +166,6 @@ namespace UnityEngine
 			get => parentT == null ? localRot : parentT.rotation * localRot;
 			set => localRot = Quaternion.Normalized(parentT == null ? value : parentT.rotation.Inverse() * value);
 		}
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentT == null ? localScl : Vector3.Mul(parentT.lossyScale, localScl);
 		public Vector3 right => rotation * Vector3.right;
 
@@ -302,7 +301,6 @@ namespace UnityEngine
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		static Object Load(string path, Type type)
 		{
-			if (type == typeof(GameObject)) return Load(path);
 			string dir = System.IO.Path.Combine(Engine.ResourcesRoot, System.IO.Path.GetDirectoryName(path) ?? "");
 			string file = System.IO.Directory.Exists(dir) ? System.IO.Directory.GetFiles(dir)
 				.FirstOrDefault(f => System.IO.Path.GetFileNameWithoutExtension(f) == System.IO.Path.GetFileName(path)) : null;

@@ -130,10 +130,10 @@ namespace UnityEngine
 		public void GetWorldCorners(Vector3[] corners)
 		{
 			Rect r = rect;
-			corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-			corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-			corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-			corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
+			corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0));
+			corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0));
+			corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0));
+			corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0));
 		}
 	}
 

@@ -237,7 +237,7 @@ public class RoundTests
 		Assert.Equal(ItemState.Stationary, item.Item.State);
 		Assert.True(Vector2.Distance(item.transform.position, item.TossTarget) < 0.25f);
 		Assert.True(speeds.Zip(speeds.Skip(1), (a, b) => b < a).All(x => x), "it slows");
-		Assert.NotEqual(0f, item.transform.eulerAngles.z);
+		Assert.NotEqual(0f, item.transform.rotation.eulerAngles.z);
 		Assert.Equal(PlayerState.Normal, Id(0).State);
 
 		// Player 2 throws along the lower row at player 3.

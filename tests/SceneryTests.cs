@@ -119,7 +119,7 @@ public class SceneryTests
 		Time.timeScale = 1;
 
 		Run("click Play_button", "frames 29");
-		Assert.Equal(90, Obj("LoadingAnim").transform.eulerAngles.z, 0.01);
+		Assert.Equal(90, Obj("LoadingAnim").transform.rotation.eulerAngles.z, 0.01);
 	}
 
 	[Fact]
@@ -268,9 +268,9 @@ public class SceneryTests
 		player.position = altar.transform.position;
 		Run("frames 1");
 		var flight = Obj("Flight").transform;
-		float from = flight.eulerAngles.z;
+		float from = flight.rotation.eulerAngles.z;
 		Run("frames 10");
 		// 720 degrees a second.
-		Assert.Equal((from + 120) % 360, flight.eulerAngles.z, 0.01);
+		Assert.Equal((from + 120) % 360, flight.rotation.eulerAngles.z, 0.01);
 	}
 }
