@@ -79,7 +79,7 @@ public static class Commands
 		return string.Join("\n", lines);
 	}
 
-	static readonly string[] Hidden = { "go", "awoken", "started", "destroyed", "parentT", "children", "localRot", "seq" };
+	static readonly string[] Hidden = { "go", "awoken", "started", "destroyed", "parentT", "children", "seq" };
 
 	static System.Collections.Generic.IEnumerable<(string name, string value)> Fields(object o)
 	{
@@ -94,6 +94,7 @@ public static class Commands
 		null => null,
 		UnityEngine.Object u => u ? u.name + (u is Material m && m.floats.Count > 0 ? " " + string.Join(" ", m.floats.Select(p => p.Key + "=" + p.Value.ToString("0.###", CultureInfo.InvariantCulture))) : "") : "null",
 		string or bool or Enum or Vector2 or Vector3 or Color or Rect => v.ToString(),
+		Quaternion q => q.eulerAngles.ToString(),
 		float f => f.ToString("0.###", CultureInfo.InvariantCulture),
 		int or double => Convert.ToString(v, CultureInfo.InvariantCulture),
 		IDictionary d => "{" + string.Join(", ", d.Keys.Cast<object>().Select(k => k + ":" + Format(d[k]))) + "}",

@@ -210,9 +210,10 @@ public static partial class Scenes
 		SpriteRenderer body = null;
 		foreach (var part in SyrovanNames.BodyParts)
 		{
-			var sr = Add<SpriteRenderer>(Obj(part, player), "sprite", Sprite("SPR_Idle_" + (PlayerType)number + "_" + part), "sortingOrder", 5);
+			var sr = Add<SpriteRenderer>(Obj(part, player), "sortingOrder", 5);
 			body ??= sr;
 		}
+		id.UpdateGraphics();
 		var alerts = Obj("Alerts", player);
 		foreach (var alert in new[] { "BAlert", "XAlert" })
 		{
@@ -244,12 +245,13 @@ public static partial class Scenes
 	{
 		var rb = Obj("RitualBase_" + (i + 1), parent, position.x, position.y);
 		rb.layer = LayerMask.NameToLayer("Base");
-		Add<RitualBase>(rb, "player", player, "scorePopUp", popUp, "pointsBurst", burst, "colors", PlayerColours,
+		var altar = Add<RitualBase>(rb, "player", player, "scorePopUp", popUp, "pointsBurst", burst, "colors", PlayerColours,
 			"correctSacrificeAud", "event:/Base/Correct", "incorrectSacrificeAud", "event:/Base/Incorrect",
 			"burstMat", new Material { name = "Burst_" + (PlayerType)i }, "burstTrailMat", new Material { name = "BurstTrail_" + (PlayerType)i });
 		Add<CircleCollider2D>(rb, "radius", 1.2f, "isTrigger", true);
 		foreach (var part in new[] { "Pentagram", "ScoreBox", "Indicator", "RequestedItem" })
 			Add<SpriteRenderer>(Obj(part, rb, 0, part == "RequestedItem" ? 0.3f : 0));
+		altar.UpdateGraphics();
 		Obj("BombSpawn", rb, 0, -1.5f);
 		Obj("PopUpSpawn", rb, 0, 1.5f);
 		var lightning = Obj("Lightning", rb);

@@ -196,6 +196,7 @@ public class GameState : MonoBehaviour
 			tutorialTextParent = GameObject.Find("TutorialTextParent");
 			tutorialText = tutorialTextParent.GetComponentInChildren<Text>();
 			tutorialTextTransform = tutorialText.GetComponent<RectTransform>();
+			StartCoroutine(lobbyEvents.InitialiseText(tutorialTextTransform));
 		}
 		
 		confettiManager = FindObjectOfType<EndRoundConfetti>();
@@ -675,8 +676,8 @@ public class GameState : MonoBehaviour
 		
 		//Set of every player to celebrate their victory - they may lose bases during this event, although this has not been decided.
 		{
-			// Any item the winner holds is removed, and every player loses buttons and movement so
-			// no input changes the result during the celebration.
+			// Any item the winner holds is removed, and every player loses buttons, movement and
+			// colliders so no input or touch changes the result during the celebration.
 			if(winner.GetComponentInChildren<ItemPrefab>() != null)
 				Destroy (winner.GetComponentInChildren<ItemPrefab>().gameObject);
 			
@@ -684,6 +685,8 @@ public class GameState : MonoBehaviour
 			{
 				_player.DisplayButtons(false);
 				_player.GetComponent<Movement>().FreeToMove = false;
+				foreach(Collider2D c in _player.GetComponentsInChildren<Collider2D>())
+					c.enabled = false;
 			}
 				
 			//Must disable every player from using their buttons, to avoid any unintended bugs.
@@ -802,6 +805,8 @@ public class GameState : MonoBehaviour
 	
 	void EscapeToMenu()
 	{
+		if(Time.timeScale == 0f)
+			Pause();
 		// ItemUtils.Nullify runs before every scene load in this class.
 		ItemUtils.Nullify();
 		Application.LoadLevel(0);

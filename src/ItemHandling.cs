@@ -417,12 +417,12 @@ public class ItemHandling : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only an empty-handed player can steal. The victim's HoldingItem is cleared at once and its
-	/// controller rumbles.
+	/// Only an empty-handed player whose Stealing skill check passes can steal. The victim's
+	/// HoldingItem is cleared at once and its controller rumbles.
 	/// </summary>
 	void StealItem(Collider2D collider, ItemPrefab itemPrefab)
 	{
-		if (holdingItem == false)
+		if (holdingItem == false && id.Skills.Check(id.Skills.Stealing, inTutorial))
 		{
 			bool stealing = AttemptSteal();
 			if (stealing == true)

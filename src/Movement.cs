@@ -215,7 +215,7 @@ public class Movement : MonoBehaviour
 
     void Update()
     {
-        if (gameState.gameStarted || gameState.skipPreGame)
+        if ((gameState.gameStarted || gameState.skipPreGame) && id.Skills.Check(id.Skills.Dashing, Application.loadedLevelName.Contains("tutorial")))
         {
             dash.Update();
         }

@@ -1,9 +1,10 @@
 /*
  * Holds one player's identity and per-frame input data. Init builds the PlayerID from the
- * serialized colour and number. It chooses a controller if that pad is connected, otherwise one of
- * two shared keyboard slots, otherwise no control. Once Init has run, Update stores the XInput pad
- * state for the player's index and a velocity estimate from movement. UpdateGraphics loads
- * colour-specific sprites and animator, and DisplayButtons toggles the alert sprites.
+ * serialized colour and number. A player stored as Keyboard takes one of two shared keyboard slots;
+ * otherwise it chooses a controller if that pad is connected, otherwise a keyboard slot, otherwise
+ * no control. Once Init has run, Update stores the XInput pad state for the player's index and a
+ * velocity estimate from movement. UpdateGraphics loads colour-specific sprites and animator, and
+ * DisplayButtons toggles the alert sprites.
  */
 using XInputDotNetPure;
 using UnityEngine;
@@ -75,12 +76,13 @@ public class PentagrabPlayer : MonoBehaviour
     /// <summary>
     /// KeyboardSpots is a static counter shared by all players and is not lowered in this code.
     /// Example: if two players without pads take the keyboard, a third player without a pad gets
-    /// None.
+    /// None. A player whose stored choice is Keyboard takes a keyboard slot even with its pad
+    /// connected.
     /// </summary>
     private ControlType PlayerControlType()
     {
         ControlType cType = ControlType.None;
-        if (ControlUtils.Connected[number])
+        if (ControlUtils.Connected[number] && (data == null || data.ControlConfigs[number] != ControlType.Keyboard))
         {
             cType = ControlType.Controller;
         }

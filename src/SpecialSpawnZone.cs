@@ -207,9 +207,9 @@ public class SpecialSpawnZone : SpawnZone
         Vector2 destination2 = (Vector2)(((transform.position - previousPos).normalized * 2) + transform.position);
         Debug.DrawLine(origin, destination2, Color.cyan);
 
-        // Casts a ray one unit long from the current position; the hits are kept for WallAvoidance
-        // on the next FixedUpdate.
-        raycastHits = Physics2D.RaycastAll(origin, destination, 1).ToList();
+        // Casts a ray one unit long from the current position along the heading; the hits are kept
+        // for WallAvoidance on the next FixedUpdate.
+        raycastHits = Physics2D.RaycastAll(origin, destination - origin, 1).ToList();
 
         previousPos = transform.position;
         previousVel = velocity;

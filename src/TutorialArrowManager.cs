@@ -77,10 +77,11 @@ public class TutorialArrowManager : MonoBehaviour
             newItemCreated = false;
         }
 
-        // Phase 1 arrows are re-aimed at the player's own base every frame.
+        // Phase 1 arrows are re-aimed at the player's own base every frame, while the bases list
+        // holds it (Nullify empties it before a scene load).
         for (int i = 0; i < arrowHasTarget .Count; i++)
         {
-            if (tutorialArrowPhase[i] == 1)
+            if (tutorialArrowPhase[i] == 1 && i < ItemUtils.RitualBases.Count)
             {
                 tutorialArrows[i].TargetObj = ItemUtils.RitualBases[i].gameObject;
             }

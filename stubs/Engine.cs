@@ -313,8 +313,10 @@ namespace UnityEngine
 		public static void PadStick(int index, float x, float y) => XInputDotNetPure.GamePad.pads[index].stick = new Vector2(x, y);
 
 		// A Button clicks; any other object gets the mouse over it with the left button going down.
+		// The pointer reaches only what is active in the hierarchy.
 		public static void Click(GameObject target)
 		{
+			if (!target.activeInHierarchy) return;
 			var button = target.GetComponent<UI.Button>();
 			if (button != null) { if (button.interactable) button.onClick.Invoke(); return; }
 			Engine.mouseOver = target;

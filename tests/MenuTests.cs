@@ -31,15 +31,12 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void PlayWithTutorialSetsTheFlagAndSkipTutorialLoadsItsScene()
+	public void PlayWithTutorialSetsTheFlagAndTheHiddenSkipButtonTakesNoClick()
 	{
 		Start("menuScene");
-		Run("frames 2", "click PlayTutorial_button");
+		Run("frames 2", "click Skip_button", "click PlayTutorial_button");
 		Assert.True(UseTutorial.withTutorial);
-
-		Start("menuScene");
-		Run("frames 2", "call Menu Menu SkipTutorial", "frames 1");
-		Assert.Equal(2, Host.Log.Count(l => l == "Scene: loaded menuScene"));
+		Assert.Single(Host.Log, l => l == "Scene: loaded menuScene");
 	}
 
 	[Fact]
@@ -100,6 +97,11 @@ public class MenuTests
 		Assert.Equal(ControlType.Keyboard, Get<StoreData>("StoreData").ControlConfigs[1]);
 		Run("click Controls_button", "frames 1");
 		Assert.Equal("ICON_Keyboard", Obj("P2_Control").transform.Find("ControlTypeDisplay").GetComponent<Image>().sprite.name);
+
+		// The round gives that choice the keyboard even with its pad connected.
+		Run("pad 0 connect", "pad 1 connect", "click Back_button", "click Play_button", "frames 62");
+		Assert.Equal(new[] { ControlType.Controller, ControlType.Keyboard, ControlType.Keyboard, ControlType.None },
+			Enumerable.Range(1, 4).Select(n => Get<PentagrabPlayer>("Player" + n).PlayerID.ControlType));
 	}
 
 	[Fact]

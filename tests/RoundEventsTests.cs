@@ -260,6 +260,14 @@ public class RoundEventsTests
 			Run("frames 1");
 			Assert.True(zone.position.x < 10, "into the wall at " + zone.position);
 		}
+		// Chased from just below for ten seconds, it keeps out of the top wall (3.5 to 4.5).
+		foreach (var other in new[] { "Player1", "Player2", "Player4" }) Put(other, -8, -4);
+		for (int i = 0; i < 600; i++)
+		{
+			chaser.position = zone.position + new Vector3(0, -1.4f, 0);
+			Run("frames 1");
+			Assert.True(zone.position.y < 3.5f, "into the wall at " + zone.position);
+		}
 		Assert.True(zone);
 	}
 
@@ -413,5 +421,16 @@ public class RoundEventsTests
 		Assert.True(Logged("Scene: loaded menuScene"));
 		Assert.Empty(ItemUtils.SpawnZones);
 		Assert.Empty(ItemUtils.RitualBases);
+	}
+
+	[Fact]
+	public void EscapeWhilePausedResumesBeforeTheMenuWhosePlayThenLoadsTheRound()
+	{
+		Round();
+		Run("frames 400", "key P", "key Escape");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(Logged("Sound: bus 1f264a2b-0e9c-4e88-9cc3-d384225b5544 resumed"));
+		Run("frames 2", "click Play_button", "frames 120");
+		Assert.Equal("(2) Catacombs", Host.Log.Last(l => l.StartsWith("Scene: loaded")).Substring(14));
 	}
 }

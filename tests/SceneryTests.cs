@@ -119,7 +119,7 @@ public class SceneryTests
 		Time.timeScale = 1;
 
 		Run("click Play_button", "frames 29");
-		Assert.Equal(90, Obj("LoadingAnim").transform.rotation.eulerAngles.z, 0.01);
+		Assert.Contains("localRot=(0.00, 0.00, 90.00)", Run("show LoadingAnim"));
 	}
 
 	[Fact]
@@ -228,10 +228,9 @@ public class SceneryTests
 	}
 
 	[Fact]
-	public void UpdateGraphicsLoadsTheColoursSpritesAndAnimator()
+	public void PlayersAndBasesHoldTheirColoursSpritesAndAnimators()
 	{
 		Start("(2) Catacombs");
-		Run("frames 1", "call Player1 PentagrabPlayer UpdateGraphics", "call Player4 PentagrabPlayer UpdateGraphics", "call RitualBase_3 RitualBase UpdateGraphics");
 		string[] Sprites(string name, params string[] parts) => parts.Select(p => Obj(name).transform.Find(p).GetComponent<SpriteRenderer>().sprite.name).ToArray();
 		Assert.Equal(new[] { "SPR_Idle_Green_Body_1024x1024", "SPR_Idle_Green_Head_1024x1024", "SPR_Idle_Green_Icon_1024x1024", "SPR_Idle_Green_Arm_1024x1024", "SPR_Idle_Eyes_1024x1024" },
 			Sprites("Player1", SyrovanNames.BodyParts));

@@ -27,7 +27,7 @@ public class SeriesTests
 		Run("frames 900");
 		Assert.True(Logged("Scene: loaded Linear(Top-Bottom)Layout"));
 		Assert.Same(series, Get<RoundSystem>("RoundSystem"));
-		Assert.Equal(first.ToArray(), series.TotalScores);
+		Assert.Equal(new[] { 300, -100, 200, 0 }, series.TotalScores);
 
 		var second = Get<GameState>("GameMaster").Scores;
 		Run("call GameMaster GameState AlterScore 1 450", "call GameMaster GameState AlterScore 3 -50", "key L");

@@ -68,6 +68,12 @@ public class TutorialTests
 		Assert.Equal(100, round.Scores[3]);
 		Assert.False(Arrow(3).activeSelf);
 
+		// Stealing is locked as well.
+		Put(1, Target(1).transform.position);
+		Put(0, P(1).transform.position);
+		Run("key LeftShift", "frames 10");
+		Assert.NotNull(Holding(1));
+
 		Put(0, Target(0).transform.position);
 		Run("key LeftControl", "frames 10");
 		Assert.NotNull(Holding(0));
@@ -87,10 +93,15 @@ public class TutorialTests
 
 		// The closing countdown has been running since the door's began.
 		Assert.Equal("16", Text("TutorialTimer"));
-		Run("frames 1020");
+		// Dashing is locked too, once players walk.
+		Run("frames 100", "axis Horizontal_WASD 1", "key Space", "axis Horizontal_WASD 0");
+		Assert.True(Get<GameState>("GameMaster").gameStarted);
+		Assert.False(Logged("Player/Dash"));
+		Run("frames 919");
 		Assert.Equal("0", Text("TutorialTimer"));
 		Run("frames 200");
 		Assert.True(Logged("Scene: loaded Lobby"));
+		Assert.False(Logged("Exception"), "the arrows of players still carrying their items");
 
 		Run("frames 160");
 		var prompts = Host.Objects.Where(g => g.name == "PROMPT_A_button(Clone)").ToList();
@@ -183,6 +194,7 @@ public class TutorialTests
 	{
 		Start("Lobby");
 		Run("frames 160");
+		Assert.Equal(new Vector2(292, 86), ((RectTransform)Obj("TutorialText").transform).sizeDelta);
 		var events = Get<GameState>("GameMaster").LobbyEvents;
 		Carry(0, t => t != Wants(1));
 		var zone = ItemUtils.SpawnZones.First(z => z.transform.position == P(0).transform.position);
@@ -203,6 +215,8 @@ public class TutorialTests
 		Assert.DoesNotContain(true, Ticks());
 		Assert.Equal("Sabotage by placing a wrong item in another Base", Text("TutorialText"));
 
+		Run("axis Horizontal_WASD 1", "key Space", "axis Horizontal_WASD 0");
+		Assert.True(Logged("Player/Dash"));
 		Run("key L", "frames 1");
 		Assert.False(Logged("Scene: loaded (2) Catacombs"));
 		Run("hold LeftShift", "key L", "release LeftShift", "frames 1");
