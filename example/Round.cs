@@ -210,7 +210,7 @@ public static partial class Scenes
 		SpriteRenderer body = null;
 		foreach (var part in SyrovanNames.BodyParts)
 		{
-			var sr = Add<SpriteRenderer>(Obj(part, player), "sortingOrder", 5);
+			var sr = Add<SpriteRenderer>(Obj(part, player, 0, part == "Head" ? 0.4f : 0), "sortingOrder", 5);
 			body ??= sr;
 		}
 		id.UpdateGraphics();

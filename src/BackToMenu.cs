@@ -37,6 +37,11 @@ public class BackToMenu : MonoBehaviour {
             {
                 roundSystem = FindObjectOfType<RoundSystem>();
             }
+            else
+            {
+                // Nothing is wired until a round system exists; Update tries again next frame.
+                return;
+            }
             // The listener reads roundSystem at click time, not when it is added.
             backButton.onClick.AddListener(() =>
             {

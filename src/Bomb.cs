@@ -43,8 +43,8 @@ public class Bomb : MonoBehaviour {
 	public Animator animator;
 
     /// <summary>
-    /// Created once in Start, started when the fuse is lit and stopped immediately at the
-    /// explosion.
+    /// Created once in Start, started when the fuse is lit, and stopped immediately and released
+    /// at the explosion.
     /// </summary>
     FMOD.Studio.EventInstance countDownEvent ;
     /// <summary>
@@ -250,6 +250,7 @@ public class Bomb : MonoBehaviour {
         RuntimeManager.PlayOneShot(itemPrefab.bombExplosionAud, transform.position);
         
         countDownEvent.stop (STOP_MODE.IMMEDIATE);
+        countDownEvent.release();
 
 		// Detaching frees the bomb from whichever player or base holds it.
 		transform.parent = null;

@@ -35,6 +35,12 @@ public class CameraFunctionality : MonoBehaviour
         instance = this;
     }
 
+    void OnDestroy()
+    {
+        // The texture made in Awake goes with this camera.
+        Destroy(target);
+    }
+
     void OnGUI()
     {
         // A lower GUI depth draws on top, so this texture covers OnGUI content with higher depth

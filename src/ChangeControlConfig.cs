@@ -2,7 +2,8 @@
  * Menu widget that shows and toggles one player's input between keyboard and controller. Start
  * finds the display image child and the persistent StoreData object, reads this player's entry,
  * and shows the matching sprite. ToggleControlConfig flips both the local field and the stored
- * entry, so the choice survives scene loads. Sprite 0 shows the controller, sprite 1 the keyboard.
+ * entry, if a StoreData was found, so the choice survives scene loads. Sprite 0 shows the
+ * controller, sprite 1 the keyboard.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,7 +23,7 @@ public class ChangeControlConfig : MonoBehaviour {
 		}else{
 			Debug.LogWarning(name + " does not have a childed game object named ControlTypeDisplay. This display is needed to show which control type is selected.");
 		}
-		if(GameObject.FindWithTag("StoreData").GetComponent<StoreData>()){
+		if(GameObject.FindWithTag("StoreData") != null && GameObject.FindWithTag("StoreData").GetComponent<StoreData>()){
 			storeData = GameObject.FindWithTag("StoreData").GetComponent<StoreData>();
 		}else{
 			Debug.LogWarning("StoreData component not found.");
@@ -52,12 +53,14 @@ public class ChangeControlConfig : MonoBehaviour {
 			case ControlType.Controller:
 				controlType = ControlType.Keyboard;
 				// Writing to the shared list is what carries the choice into later scenes.
-				storeData.ControlConfigs[(int)this.player] = ControlType.Keyboard;
+				if(storeData != null)
+					storeData.ControlConfigs[(int)this.player] = ControlType.Keyboard;
 				controlTypeRenderer.sprite = controlTypeSprites[1];
 			break;
 			case ControlType.Keyboard:
 				controlType = ControlType.Controller;
-				storeData.ControlConfigs[(int)this.player] = ControlType.Controller;
+				if(storeData != null)
+					storeData.ControlConfigs[(int)this.player] = ControlType.Controller;
 				controlTypeRenderer.sprite = controlTypeSprites[0];
 			break;
 			default:

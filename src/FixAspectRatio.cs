@@ -29,7 +29,7 @@ public class FixAspectRatio : MonoBehaviour
 		// obtain camera component so we can modify its viewport
 		Camera camera = GetComponent<Camera>();
 
-		if (scalheight > 1.0f)
+		if (scalheight < 1.0f)
 		{
 		    Rect rect = camera.rect;
 

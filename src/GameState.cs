@@ -86,6 +86,7 @@ public class GameState : MonoBehaviour
 	[SerializeField] bool inLobby;
 	public List<bool> bombQueueDebugList = new List<bool>();
 	Text timerDisplay;
+	Vector3 timerScale;
 	GameObject displaysParent;
 	GameObject countdownUIObj;
 	GameObject tutorialTextParent;
@@ -189,6 +190,7 @@ public class GameState : MonoBehaviour
 			}
 			
 			timerDisplay = GameObject.Find("Time").GetComponent<Text>();
+			timerScale = timerDisplay.transform.localScale;
 		}
 		else
 		{
@@ -523,10 +525,10 @@ public class GameState : MonoBehaviour
 	{
 		RectTransform timerTransform = timerDisplay.gameObject.GetComponent<RectTransform>();
 		
-		// The captured scale is the text's current scale, so each call doubles it and then lerps
-		// back over 60 steps with a growing fraction i/60. The tiny wait resumes once per frame,
-		// so the pulse lasts about 60 frames.
-		Vector3 originalScale = new Vector3(timerTransform.localScale.x, timerTransform.localScale.y, timerTransform.localScale.z);
+		// The target is the text's resting scale from Start, so a call doubles the text only when
+		// no pulse has it enlarged, and then lerps back over 60 steps with a growing fraction i/60.
+		// The tiny wait resumes once per frame, so the pulse lasts about 60 frames.
+		Vector3 originalScale = timerScale;
 		timerDisplay.color = new Color(1f, 0.2f, 0.2f);
 		
 		if(timerTransform.localScale.magnitude <= originalScale.magnitude)
@@ -810,6 +812,16 @@ public class GameState : MonoBehaviour
 		// ItemUtils.Nullify runs before every scene load in this class.
 		ItemUtils.Nullify();
 		Application.LoadLevel(0);
+	}
+	
+	void OnDestroy()
+	{
+		// However the scene is left, Escape included, the round's music stops and both instances
+		// are freed.
+		countdownGameMusicEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+		countdownGameMusicEvent.release();
+		victoryMusicEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+		victoryMusicEvent.release();
 	}
 	
 	IEnumerator BackToMenu()

@@ -161,7 +161,7 @@ public class ItemPrefab : MonoBehaviour
 			pickupAud = chickenAud;
 		}
 
-		// Every item gets a trail-off instance, stopped when it is destroyed.
+		// Every item gets a trail-off instance, stopped and released when it is destroyed.
 		throwTrailoffEvent = FMODUnity.RuntimeManager.CreateInstance(throwTrailoffAud);
 	}
 
@@ -360,6 +360,9 @@ public class ItemPrefab : MonoBehaviour
 	void OnDestroy()
 	{
 		throwTrailoffEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+		throwTrailoffEvent.release();
+		snitchAmbientEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+		snitchAmbientEvent.release();
 	}
 
 	/// <summary>

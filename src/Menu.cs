@@ -3,7 +3,7 @@
  * scenes behind a fade and a loading animation. The two wrapper methods set the static tutorial
  * flag, then run LoadScene, which waits for SceneFade before starting the asynchronous load. The
  * remaining public methods show, hide or toggle UI panels, set a fullscreen resolution, quit, and
- * destroy the round system object.
+ * destroy the round system object. OnDestroy stops and frees the soundtrack.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -172,6 +172,8 @@ public class Menu : MonoBehaviour
 
 	void OnDestroy()
 	{
+		menuSoundtrackEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+		menuSoundtrackEvent.release();
 	}
 
     /// <summary>

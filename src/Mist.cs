@@ -67,7 +67,10 @@ public class Mist : MonoBehaviour {
 
 
         // Tints whichever mist is showing: the main mist when the winning one is stopped,
-        // otherwise the winning mist. Stopping coroutines first cuts short any earlier tint.
+        // otherwise the winning mist. Stopping coroutines first cuts short any earlier tint, so
+        // both mists get their stored colours back first.
+        mainMist.startColor = defaultColour;
+        winningMist.startColor = winDefaultColour;
         if (winningMist.isStopped)
         {
             StopAllCoroutines();

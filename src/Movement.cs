@@ -213,6 +213,12 @@ public class Movement : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        stepEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        stepEvent.release();
+    }
+
     void Update()
     {
         if ((gameState.gameStarted || gameState.skipPreGame) && id.Skills.Check(id.Skills.Dashing, Application.loadedLevelName.Contains("tutorial")))

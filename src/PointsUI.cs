@@ -147,6 +147,13 @@ public class PointsUI : MonoBehaviour {
 
     }
 
+    void OnDestroy()
+    {
+        // A point destroyed in flight stops its ambience here; either way the instance is freed.
+        ambienceEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        ambienceEvent.release();
+    }
+
     public Vector3 Target
     {
         get { return target; }

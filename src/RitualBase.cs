@@ -253,10 +253,12 @@ public class RitualBase : MonoBehaviour
 
     private void IncrementMultiplier()
     {
-        // In the lobby the multiplier never moves and no highlight plays.
+        // In the lobby the multiplier never moves and no highlight plays, nor without a multiplier
+        // display.
         if (!gameState.InLobby)
         {
-            StartCoroutine(HighLightMultiplier());
+            if (multiplierDisplay != null)
+                StartCoroutine(HighLightMultiplier());
             // Stops at the last index, so the multiplier tops out at x3. A bomb spawns only on the
             // step that reaches it. Later correct items at x3 spawn no more bombs.
             if (multiplierState != multiplierVals.Length - 1)

@@ -18,7 +18,7 @@ public class ScoreChart : MonoBehaviour {
 	private FMOD.Studio.EventInstance drumRollEvent;
 
     /// <summary>
-    /// Both start at 0, so largestScore is never below 0 and lowestScore is never above 0.
+    /// largestScore is the top score; lowestScore starts at 0, so it is never above 0.
     /// </summary>
     float largestScore;
     float lowestScore;
@@ -94,9 +94,9 @@ public class ScoreChart : MonoBehaviour {
 
             initialPositions[i] = barTransforms[i].position;
 
-            // The strict comparison keeps the first of tied leaders. If no score is above 0,
-            // winnerIndex stays 0.
-            if (finalScores[i] > largestScore)
+            // The strict comparison keeps the first of tied leaders, whatever the sign of the top
+            // score.
+            if (i == 0 || finalScores[i] > largestScore)
             {
                 largestScore = finalScores[i];
 
@@ -119,8 +119,9 @@ public class ScoreChart : MonoBehaviour {
             // Maps the shifted score onto the space between the two caps as a top offset. Example:
             // maxSize 200, capHeight 10 and scores 10, 5, 0, -5 give belowZero 5 and largest 10.
             // Score 10 gives 15/15 × 180 − 180 = 0 (full height), and score -5 gives −180, leaving
-            // only the caps.
-            newScales[i] = new Vector2(initialScales[i].x, (((finalScores[i] + belowZero) / (largestScore + belowZero)) * (maxSize - (capHeight * 2))) - maxSize + (capHeight * 2));
+            // only the caps. When every score is the same and none is above 0, the divisor is 0;
+            // it is taken as 1, so only the caps show.
+            newScales[i] = new Vector2(initialScales[i].x, (((finalScores[i] + belowZero) / Mathf.Max(largestScore + belowZero, 1)) * (maxSize - (capHeight * 2))) - maxSize + (capHeight * 2));
 
             Debug.Log(initialScales[i].y);
             Debug.Log(newScales[i].y);
@@ -200,6 +201,8 @@ public class ScoreChart : MonoBehaviour {
         // Puts the cutoff back to 0, the value Start also sets, since the change is made on the
         // disc's material.
         grayDisc.material.SetFloat("_Cutoff", 0);
+        drumRollEvent.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+        drumRollEvent.release();
     }
 
     #endregion ------------------------------------

@@ -29,9 +29,8 @@ public class SlowScroll : MonoBehaviour
 	void Update () 
 	{
 		if (beginScroll) {
-			// Each rendered frame adds 0.25 × fixedDeltaTime units, whatever the frame's real
-			// duration.
-			textTransform.position += (Vector3)scrollDir * scrollSpeed * Time.fixedDeltaTime;
+			// 0.25 units per second, whatever the frame rate.
+			textTransform.position += (Vector3)scrollDir * scrollSpeed * Time.deltaTime;
 		}
 	}
 

@@ -66,7 +66,7 @@ public class SpecialSpawnZone : SpawnZone
         {
             Vector2 PS0 = playerPoint - snitchPos;
 
-            Vector2 S0P1 = (snitchPos - point).normalized;
+            Vector2 S0P1 = (point - snitchPos).normalized;
 
             float maxMag = Vector2.Distance(snitchPos, point);
 
@@ -257,8 +257,8 @@ public class SpecialSpawnZone : SpawnZone
             avoidanceVel = Vector2.zero;
 
             // Only players within 3.5 units push. At a distance under 1.5, wandering stops so that
-            // pure fleeing takes over. Each player in the loop overwrites startWander, so the last
-            // player checked decides it.
+            // pure fleeing takes over. Only the nearest player, checked first, turns wandering back
+            // on, so a farther player cannot undo the stop.
             if (distance < 3.5f)
             {
 
@@ -266,7 +266,7 @@ public class SpecialSpawnZone : SpawnZone
                 {
                     startWander = false;
                 }
-                else
+                else if (i == 0)
                     startWander = true;
 
 
@@ -300,7 +300,7 @@ public class SpecialSpawnZone : SpawnZone
                 velocity += (Vector3)vel;
 
             }
-            else
+            else if (i == 0)
             {
                 startWander = true;
             }

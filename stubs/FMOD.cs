@@ -1,6 +1,6 @@
 // Stand-in for FMOD Studio and its Unity integration: events are created and played by path, an
-// instance keeps its playback state and parameters, buses found by GUID stop or pause the
-// instances; every sound started or stopped goes to the log. A default (never created) instance
+// instance keeps its playback state and parameters until it is released and stopped, buses found
+// by GUID stop or pause the instances; every sound started or stopped goes to the log. A default (never created) instance
 // or bus does nothing, as an invalid handle does in FMOD.
 using System.Collections.Generic;
 using System.Linq;
@@ -36,13 +36,14 @@ namespace FMOD.Studio
 		{
 			internal string path;
 			internal PLAYBACK_STATE state = PLAYBACK_STATE.STOPPED;
-			internal bool paused;
+			internal bool paused, released;
 			internal Dictionary<string, float> parameters = new Dictionary<string, float>();
 			internal void Stop()
 			{
 				if (state == PLAYBACK_STATE.STOPPED) return;
 				state = PLAYBACK_STATE.STOPPED;
 				Engine.Log("Sound: stop " + path);
+				if (released) FMODUnity.RuntimeManager.instances.Remove(this);
 			}
 		}
 		internal Data data;
@@ -54,6 +55,12 @@ namespace FMOD.Studio
 			Engine.Log("Sound: start " + data.path);
 		}
 		public void stop(STOP_MODE mode) => data?.Stop();
+		public void release()
+		{
+			if (data == null) return;
+			data.released = true;
+			if (data.state == PLAYBACK_STATE.STOPPED) FMODUnity.RuntimeManager.instances.Remove(data);
+		}
 		public void setParameterValue(string name, float value)
 		{
 			if (data == null) return;

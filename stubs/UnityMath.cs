@@ -186,6 +186,7 @@ namespace UnityEngine
 		public static float Clamp01(float v) => Clamp(v, 0, 1);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float Min(params float[] values) { float m = values[0]; foreach (var v in values) m = MathF.Min(m, v); return m; }
+		public static float Max(float a, float b) => MathF.Max(a, b);
 		public static float PingPong(float t, float length)
 		{
 			float l2 = length * 2;

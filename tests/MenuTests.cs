@@ -104,6 +104,20 @@ public class MenuTests
 			Enumerable.Range(1, 4).Select(n => Get<PentagrabPlayer>("Player" + n).PlayerID.ControlType));
 	}
 
+	// With no StoreData in the menu, a widget shows the keyboard and still toggles.
+	[Fact]
+	public void WithoutStoreDataTheControlsShowTheKeyboardAndStillToggle()
+	{
+		Start("menuScene");
+		Obj("StoreData").SetActive(false);
+		Run("frames 1", "click Controls_button", "frames 1");
+		var display = Obj("P2_Control").transform.Find("ControlTypeDisplay").GetComponent<Image>();
+		Assert.Equal("ICON_Keyboard", display.sprite.name);
+		Run("click P2_Control");
+		Assert.Equal("ICON_Controller", display.sprite.name);
+		Assert.False(Logged("Exception"));
+	}
+
 	[Fact]
 	public void InstructionsShowTwoSectionsThenTheNextLevel()
 	{

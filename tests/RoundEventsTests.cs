@@ -74,6 +74,7 @@ public class RoundEventsTests
 		Assert.Empty(game.BombQueue);
 		var bomb = Obj("SpawnZone0").GetComponentInChildren<Bomb>();
 		Assert.NotNull(bomb);
+		Assert.Same(bomb.gameObject, Get<SpawnZone>("SpawnZone0").ZoneItem);
 		game.timer = 17; // no more bombs or snitch zones while this one runs
 		Run("frames 120");
 		Assert.False(Logged("Sound: start event:/Items/BombCountdown"));
@@ -260,7 +261,8 @@ public class RoundEventsTests
 			Run("frames 1");
 			Assert.True(zone.position.x < 10, "into the wall at " + zone.position);
 		}
-		// Chased from just below for ten seconds, it keeps out of the top wall (3.5 to 4.5).
+		// Chased from just below for ten seconds, it keeps out of the top wall (3.5 to 4.5), and
+		// the near chaser keeps it from wandering though the others are far off.
 		foreach (var other in new[] { "Player1", "Player2", "Player4" }) Put(other, -8, -4);
 		for (int i = 0; i < 600; i++)
 		{
@@ -269,6 +271,7 @@ public class RoundEventsTests
 			Assert.True(zone.position.y < 3.5f, "into the wall at " + zone.position);
 		}
 		Assert.True(zone);
+		Assert.False((bool)typeof(SpecialSpawnZone).GetField("startWander", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(zone.GetComponent<SpecialSpawnZone>()));
 	}
 
 	[Fact]
@@ -285,6 +288,7 @@ public class RoundEventsTests
 		Assert.Single(Host.Log, l => l == "Sound: one-shot event:/Base/WinningMist");
 
 		Run("frames 180");
+		Assert.DoesNotContain(FMODUnity.RuntimeManager.instances, i => i.path == "event:/UI/PointsAmbience");
 		Assert.Equal(1f, Obj("Multiplier1").transform.localScale.x);
 		Assert.Equal(0.875f, Shares()[1], 3);
 		AssertColour(new Color(0.9f, 0.2f, 0.2f), "Light0");
@@ -297,6 +301,19 @@ public class RoundEventsTests
 		// The bars share out the whole strip.
 		var bars = Enumerable.Range(0, 4).Sum(i => ((RectTransform)Obj("Bar" + i).transform).rect.width);
 		Assert.Equal(((RectTransform)Obj("ScoreBarDisplay").transform).rect.width, bars, 1);
+	}
+
+	// A scene without the multiplier texts still raises the multiplier: the second item scores 150.
+	[Fact]
+	public void WithoutMultiplierTextsDeliveriesStillRaiseTheMultiplier()
+	{
+		var game = Round();
+		Obj("MultiplierDisplays").SetActive(false);
+		Run("frames 400");
+		Deliver(1, "SpawnZone2");
+		Deliver(1, "SpawnZone3");
+		Assert.Equal(250, game.Scores[1]);
+		Assert.False(Logged("Exception"));
 	}
 
 	[Fact]
@@ -427,9 +444,16 @@ public class RoundEventsTests
 	public void EscapeWhilePausedResumesBeforeTheMenuWhosePlayThenLoadsTheRound()
 	{
 		Round();
-		Run("frames 400", "key P", "key Escape");
+		Run("frames 400");
+		Deliver(0, "SpawnZone0");
+		Run("key P", "key Escape");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Logged("Sound: bus 1f264a2b-0e9c-4e88-9cc3-d384225b5544 resumed"));
+		// The round's music and the ambience of its points still in flight stop, and only the
+		// menu's sound instance is left.
+		Assert.True(Logged("Sound: stop event:/Music/Countdown"));
+		Assert.True(Logged("Sound: stop event:/UI/PointsAmbience"));
+		Assert.All(FMODUnity.RuntimeManager.instances, i => Assert.Equal("event:/Music/Menu", i.path));
 		Run("frames 2", "click Play_button", "frames 120");
 		Assert.Equal("(2) Catacombs", Host.Log.Last(l => l.StartsWith("Scene: loaded")).Substring(14));
 	}

@@ -157,6 +157,7 @@ public class RoundTests
 		var steps = new List<float>();
 		bool dashing = false, clouded = false;
 		int images = 0;
+		Transform copy = null;
 		for (int i = 0; i < 30 && start.x - p.position.x < 4.5f - 1e-4f; i++)
 		{
 			float x = p.position.x;
@@ -165,10 +166,13 @@ public class RoundTests
 			dashing |= Id(0).State == PlayerState.Dashing;
 			clouded |= clouds.emissionRate == 20;
 			images = System.Math.Max(images, Count("AfterImage"));
+			copy ??= Host.Objects.FirstOrDefault(g => g.name == "AfterImage")?.transform;
 		}
 		Near(start - new Vector3(4.5f, 0, 0), p.position, 1e-4f);
 		Assert.Equal(0.48, steps.Max(), 4);
 		Assert.True(dashing && clouded && images > 0);
+		// The after-image keeps the parts where they sit on the player: the head above the body.
+		Near(p.Find("Head").position - p.position, copy.GetChild(1).position - copy.position);
 
 		// The cooldown starts on arrival.
 		Assert.Equal("BAlert_Cooldown", alert.sprite.name);

@@ -248,8 +248,8 @@ public class SceneryTests
 		Transform winner = Obj("VictoryText2").transform, other = Obj("VictoryText0").transform;
 		Vector3 from = winner.position, otherFrom = other.position;
 		Run("frames 60");
-		// 0.25 x fixedDeltaTime (0.02) a frame.
-		Assert.Equal(0.3f, winner.position.x - from.x, 0.0001);
+		// 0.25 units a second.
+		Assert.Equal(0.25f, winner.position.x - from.x, 0.0001);
 		Assert.Equal(from.y, winner.position.y);
 		Assert.Equal(otherFrom, other.position);
 	}

@@ -63,7 +63,7 @@ public class SeriesTests
 	}
 
 	// Totals below zero lift every bar by the lowest total, and a tie for the lead goes to the
-	// first player.
+	// first player; the highest total wins even below zero, and totals all at 0 show only caps.
 	[Fact]
 	public void ChartBarsAreShiftedByTheLowestTotalAndTheFirstOfTiedLeadersWins()
 	{
@@ -74,6 +74,28 @@ public class SeriesTests
 		Assert.Equal(new[] { -360f, 0f, 0f, -270f }, Enumerable.Range(0, 4).Select(i => Bar(i).offsetMax.y));
 		Assert.Equal(new[] { "-50", "150", "150", "0" }, Enumerable.Range(0, 4).Select(Label));
 		Assert.Equal("DISC_Red", Get<Image>("WinnerDisc").sprite.name);
+
+		// With no total above 0 the highest still wins and tops the chart; all at 0 show the caps.
+		new[] { -50, -20, -80, -30 }.CopyTo(totals, 0);
+		Run("load ScoreChart", "frames 70");
+		Assert.Equal(new[] { -180f, 0f, -360f, -60f }, Enumerable.Range(0, 4).Select(i => Bar(i).offsetMax.y));
+		Assert.Equal("DISC_Red", Get<Image>("WinnerDisc").sprite.name);
+		new[] { 0, 0, 0, 0 }.CopyTo(totals, 0);
+		Run("load ScoreChart", "frames 70");
+		Assert.Equal(new[] { -360f, -360f, -360f, -360f }, Enumerable.Range(0, 4).Select(i => Bar(i).offsetMax.y));
+	}
+
+	// The chart's button is wired once a round system turns up after the chart's first frames.
+	[Fact]
+	public void TheChartsButtonWaitsForTheRoundSystem()
+	{
+		Start("(2) Catacombs");
+		var series = Obj("RoundSystem");
+		series.SetActive(false);
+		Run("load ScoreChart", "frames 2");
+		series.SetActive(true);
+		Run("frames 240", "click Menu_button", "frames 1");
+		Assert.True(Logged("Scene: loaded Linear(Top-Bottom)Layout"));
 	}
 
 	// Job 17: the paused panels advance on all four A presses, on S, and on the countdown; then

@@ -52,9 +52,9 @@ namespace EvbeNia {
 
 		public static GameObject InitialiseRandomItem(SpawnZone _spawnZone, ItemState _state) {
 			GameObject newItem = Object.Instantiate(item, _spawnZone.transform.position, new Quaternion(0f, 0f, 0f, 0f)) as GameObject;
-			// Chooses among the enum's first count-minus-three values; e.g. nine names give
-			// indices 0 to 5, since the integer Random.Range excludes its maximum.
-			int typeCount = System.Enum.GetNames(typeof(ItemType)).Length - 3;
+			// Chooses among the enum's first count-minus-four values; its ten names give indices 0
+			// to 5, since the integer Random.Range excludes its maximum.
+			int typeCount = System.Enum.GetNames(typeof(ItemType)).Length - 4;
 			int randomType = Random.Range(0, typeCount);
 			newItem.GetComponent<ItemPrefab>().Initiliase((ItemType)randomType, _state, _spawnZone);
 			_spawnZone.ZoneItem = newItem;
@@ -101,11 +101,12 @@ namespace EvbeNia {
 		public static GameObject InitialiseBombItem(Vector3 position, SpawnZone _spawnZone) {
 			GameObject bomb = Object.Instantiate(item, position, new Quaternion(0f, 0f, 0f, 0f)) as GameObject;
 			// A null zone lets a bomb be placed anywhere; with a zone, the zone is marked occupied
-			// but ZoneItem is left as it was.
+			// and holds the bomb as its ZoneItem.
 			if (_spawnZone == null) {
 				bomb.GetComponent<ItemPrefab>().Initiliase(ItemType.Bomb, ItemState.Stationary, null);
 			} else {
 				bomb.GetComponent<ItemPrefab>().Initiliase(ItemType.Bomb, ItemState.Stationary, _spawnZone);
+				_spawnZone.ZoneItem = bomb;
 				_spawnZone.Occupied = true;
 			}
 			AttachBombParts(bomb, position);

@@ -22,9 +22,11 @@ namespace EvbeNia.Utilities
                 // Create Prefab Sprites, Copy from each sprite of the summoner
                 GameObject newSprite = new GameObject("RendererObject");
 
-                // The root is still at the origin at this point, so every child sits at the root's
-                // local origin; offsets between the source renderers are not reproduced.
+                // Each child keeps its renderer's place in the source's own space, so the copy
+                // matches the character once the root takes the source's position, rotation and
+                // scale.
                 newSprite.transform.parent = data.transform;
+                newSprite.transform.localPosition = gameObj.transform.InverseTransformPoint(spriteRenderers[i].transform.position);
 
                 newSprite.AddComponent<SpriteRenderer>();
                 SpriteRenderer spriteRenderer = newSprite.GetComponent<SpriteRenderer>();
