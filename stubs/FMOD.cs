@@ -1,7 +1,7 @@
 // Stand-in for FMOD Studio and its Unity integration: events are created and played by path, an
 // instance keeps its playback state and parameters until it is released and stopped, buses found
-// by GUID stop or pause the instances; every sound started or stopped goes to the log. A default (never created) instance
-// or bus does nothing, as an invalid handle does in FMOD.
+// by GUID stop or pause the instances; every sound started or stopped goes to the log. A default
+// (never created) instance or bus does nothing, as an invalid handle does in FMOD.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
