@@ -6,14 +6,13 @@
  */
 using UnityEngine;
 using EvbeNia;
-using System;
 
 public class DashCloud : MonoBehaviour {
 
     PlayerID id;
     ParticleSystem pSystem;
 
-    System.Single emissionRate = 200;
+    float emissionRate = 200;
 
     void Start()
     {

@@ -5,14 +5,13 @@
  */
 using UnityEngine;
 using EvbeNia;
-using System;
 
 public class DashCloud2 : MonoBehaviour {
 
     PlayerID id;
     ParticleSystem pSystem;
 
-    System.Single emissionRate = 200;
+    float emissionRate = 200;
 
     void Start()
     {

@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 using EvbeNia;
-using System;
 
 public class DustCloud : MonoBehaviour {
 
@@ -16,7 +15,7 @@ public class DustCloud : MonoBehaviour {
     [SerializeField]
     SpriteRenderer bodySprite;
 
-    System.Single emissionRate = 25;
+    float emissionRate = 25;
 
     void Start()
     {
