@@ -626,18 +626,18 @@ public class GameState : MonoBehaviour
 		// the first index holding it is that player.
 		int high = tempScores[tempScores.Count - 1];
 
-		int itr = 0;
+		int winIndex = 0;
 		
 		for(int j = 0; j < scores.Count; j++)
 		{
 			if(scores[j] == high)
 			{
-				itr = j;
+				winIndex = j;
 				break;
 			}
 		}
 		
-		StartCoroutine (SlowTime(itr));
+		StartCoroutine (SlowTime(winIndex));
 	}
 	
 	IEnumerator SlowTime(int _winIndex)

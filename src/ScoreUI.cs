@@ -199,7 +199,7 @@ public class ScoreUI : MonoBehaviour
             // get the highest score and use that for lighting
             int playerScoreIndex = 0;
             int sameScoreChecker = (int)Fscores[0];
-            bool unique = false;
+            bool draw = false;
             // Finds the first index holding the highest score; later equal scores don't replace
             // it.
             for (int i = 1; i < Fscores.Length; i++)
@@ -210,7 +210,7 @@ public class ScoreUI : MonoBehaviour
                     playerScoreIndex = i;
                 }
             }
-            // unique ends true only when some other index shares that top score; otherwise it is
+            // draw ends true only when some other index shares that top score; otherwise it is
             // false.
             for (int i = 0; i < Fscores.Length; i++)
             {
@@ -218,11 +218,11 @@ public class ScoreUI : MonoBehaviour
                 {
                     if (i != playerScoreIndex)
                     {
-                        unique = true;
+                        draw = true;
                         break;
                     }
                     else
-                        unique = false;
+                        draw = false;
                 }
 
             }
@@ -274,7 +274,7 @@ public class ScoreUI : MonoBehaviour
             StartCoroutine(InterpScoreDisplay(scoreBarTransforms, oldScoreScales, newScoreScales, oldScorePositions, newScorePositions));
 
 			// Passes the leading index and the tie flag worked out above.
-			ChangeLightColour.UpdateLightColour(playerScoreIndex, unique);
+			ChangeLightColour.UpdateLightColour(playerScoreIndex, draw);
         }
     }
 

@@ -51,11 +51,11 @@ public class SpawnItems : MonoBehaviour
             ItemUtils.InitialiseRequiredProximalItem(i);
         }
 
-        foreach (SpawnZone item in ItemUtils.SpawnZones)
+        foreach (SpawnZone zone in ItemUtils.SpawnZones)
         {
-            if (!item.Occupied)
+            if (!zone.Occupied)
             {
-                ItemUtils.InitialiseItemAlgorithm(item, ItemState.Stationary);
+                ItemUtils.InitialiseItemAlgorithm(zone, ItemState.Stationary);
             }
         }
     }

@@ -57,16 +57,16 @@ public class ZLayering : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        float num;
+        float height;
 
         // By default the parent's height is used whenever a parent exists.
         if (transform.parent == null)
         {
-            num = transform.position.y;
+            height = transform.position.y;
         }
         else
         {
-            num = transform.parent.transform.position.y;          
+            height = transform.parent.transform.position.y;          
         }
 
         if (manuallyChooseY)
@@ -74,25 +74,25 @@ public class ZLayering : MonoBehaviour
             // useParentY needs a parent; with no parent, transform.parent is null here.
             if (useParentY)
             {
-                num = transform.parent.transform.position.y;
+                height = transform.parent.transform.position.y;
             }
             else
             {
-                num = transform.position.y;
+                height = transform.position.y;
             }
         }
 
         // Each 0.01 unit of height is one sorting step. For example, y = 1.234 becomes 123, so the
         // order is the original order minus 123; y = -2.345 floors to -235, giving the original
         // order plus 235.
-        num *= 100;
-        num = Mathf.Floor(num);
+        height *= 100;
+        height = Mathf.Floor(height);
 
 
         for (int i = 0; i < renderers.Count; i++)
         {
             if (renderers[i] != null)
-                renderers[i].sortingOrder = originalSortingOrders[i] - (int)num;
+                renderers[i].sortingOrder = originalSortingOrders[i] - (int)height;
         }
     }
 }
