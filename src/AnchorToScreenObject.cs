@@ -47,7 +47,6 @@ public class AnchorToScreenObject : MonoBehaviour
 	private Vector2 AnchorUI(Vector3 anchorPos)
 	{
 		Vector2 resultPos;
-		resultPos = new Vector2 ();
 		
 		RectTransform CanvasRect = canvas.GetComponent<RectTransform>();
 

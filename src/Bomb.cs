@@ -160,7 +160,6 @@ public class Bomb : MonoBehaviour {
 		// keep the bomb.
 		float frameTime = waitTime/60;
 		float counter = frameTime;
-		int test = 0;
 		while(counter < waitTime)
 		{
 			if(ritualBase != null)
@@ -175,7 +174,6 @@ public class Bomb : MonoBehaviour {
 							break;
 						}
 				}
-				test++;
 				counter += frameTime;
 				yield return new WaitForSeconds(frameTime);
 		}

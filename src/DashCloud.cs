@@ -53,8 +53,7 @@ public class DashCloud : MonoBehaviour {
 
     bool Dashing()
     {
-        bool dashing = id.State == PlayerState.Dashing;
-        return dashing;
+        return id.State == PlayerState.Dashing;
 
 
     }

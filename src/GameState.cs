@@ -502,7 +502,7 @@ public class GameState : MonoBehaviour
 				//Create snitch at a random position on the stage
 				Vector3 position = new Vector3(UnityEngine.Random.Range(stageRect.xMin * 0.6f, stageRect.xMax * 0.7f),
 				                               UnityEngine.Random.Range(stageRect.yMin * 0.6f, stageRect.yMax * 0.7f), 0);
-				GameObject snitchObj = Instantiate(snitch, position, Quaternion.Euler(Vector3.zero)) as GameObject;	
+				Instantiate(snitch, position, Quaternion.Euler(Vector3.zero));
 			}
 			
 			// For a 90 s round zones appear at 75, 50 and 25; for a 120 s round at 90, 60 and 30.
@@ -581,7 +581,7 @@ public class GameState : MonoBehaviour
 			// stage, x falls between -4.8 and 5.6.
 			Vector3 snitchOrigin = new Vector3(UnityEngine.Random.Range(stageRect.xMin * 0.6f, stageRect.xMax * 0.7f),
 				                               UnityEngine.Random.Range(stageRect.yMin * 0.6f, stageRect.yMax * 0.7f), 0);
-			GameObject snitchObj = Instantiate(snitch, snitchOrigin, Quaternion.Euler(Vector3.zero)) as GameObject;
+			Instantiate(snitch, snitchOrigin, Quaternion.Euler(Vector3.zero));
 			
 			snitchSpawned = true;
 		}
@@ -877,9 +877,7 @@ public class GameState : MonoBehaviour
 	
 	void SetToOpaque(ref Color _colour)
 	{
-		Color newColour = _colour;
-		newColour.a = 255f;
-		_colour = newColour;
+		_colour.a = 255f;
 	}
 	
 	public void AlterScore(int playerNumber, float amount)

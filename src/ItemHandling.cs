@@ -46,7 +46,7 @@ public class ItemHandling : MonoBehaviour
 	/// <summary>
 	/// Body, head and arm renderers, whose colour is reset when a stun ends.
 	/// </summary>
-	UnityEngine.SpriteRenderer[] bodyPartSprites = new SpriteRenderer[3];
+	SpriteRenderer[] bodyPartSprites = new SpriteRenderer[3];
 	Animator aButtonAnim;
 
 	TutorialArrowManager tutArrowManager;
@@ -213,11 +213,8 @@ public class ItemHandling : MonoBehaviour
 	{
 		if (collider.gameObject.GetComponent<ItemPrefab>() != null)
 		{
-			ItemPrefab itemPrefab = null;
-			ItemState instanceState = ItemState.NULL;
-
-			itemPrefab = (collider.gameObject.GetComponent<ItemPrefab>() as ItemPrefab);
-			instanceState = itemPrefab.Item.State;
+			ItemPrefab itemPrefab = collider.gameObject.GetComponent<ItemPrefab>();
+			ItemState instanceState = itemPrefab.Item.State;
 
 			// Stunned players ignore every item.
 			if (id.State != PlayerState.Stunned)

@@ -97,7 +97,7 @@ public class ItemPrefab : MonoBehaviour
 	protected bool stolen = false;
 	protected float flickerTime;
 
-	UnityEngine.SpriteRenderer[] spriteRenderers;
+	SpriteRenderer[] spriteRenderers;
 	protected int neededByArrow = -1;
 
 	public void Initiliase(ItemType _type, ItemState _state, SpawnZone _spawnZone)
@@ -131,7 +131,7 @@ public class ItemPrefab : MonoBehaviour
 		initialSpeed = speed;
 		initialRotationSpeed = rotationSpeed;
 
-		spriteRenderers = transform.GetComponentsInChildren<UnityEngine.SpriteRenderer>();
+		spriteRenderers = transform.GetComponentsInChildren<SpriteRenderer>();
 		TutorialArrowManager manager = FindObjectOfType<TutorialArrowManager>();
 		if (manager != null)
 			manager.NewItemCreated();
@@ -288,7 +288,7 @@ public class ItemPrefab : MonoBehaviour
         }
 		Animator anim = this.gameObject.AddComponent<Animator>();
 		anim.runtimeAnimatorController = snitchAC;
-		Snitch snitch = this.gameObject.AddComponent<Snitch>();
+		this.gameObject.AddComponent<Snitch>();
 	}
 
 	public void PickupSnitch()
@@ -463,7 +463,7 @@ public class ItemPrefab : MonoBehaviour
 		set { rotationDir = value; }
 	}
 
-	public UnityEngine.SpriteRenderer[] SpriteRenderers
+	public SpriteRenderer[] SpriteRenderers
 	{
 		get { return spriteRenderers; }
 	}

@@ -164,7 +164,7 @@ public class PentagrabPlayer : MonoBehaviour
                     spriteRenderers[i].sprite = Resources.Load<Sprite>("Spritesheets/Characters/Eyes/SPR_Purple_Idle_Eyes_1024x1024");
             }
         }
-       Animator animator = gameObject.GetComponent<Animator>() as Animator;
+       Animator animator = gameObject.GetComponent<Animator>();
        // The controller is loaded as Animators/ followed by the colour name and Player_AC, so each
        // colour needs its own asset there.
        animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animators/" + colour.ToString() + "Player_AC");

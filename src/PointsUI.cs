@@ -104,8 +104,7 @@ public class PointsUI : MonoBehaviour {
     {
         //x0, y = A * sin( t * 2𝛑 * f) 
 
-        Vector3 newPos = new Vector3();
-        newPos = transform.position;
+        Vector3 newPos = transform.position;
 
 
         // Unscaled real time drives the wobble phase.

@@ -231,7 +231,6 @@ public class RitualBase : MonoBehaviour
             // left alone and the multiplier is kept.
             int scoreLoss = playerID.Score / 2;
             multiplierState = 0;
-            multiplierState = 0;
             gameState.AlterScore(playerID.Number, -scoreLoss);
             CreateScorePopUp("- " + scoreLoss);
             scoreUI.AlterScoreBar();
@@ -354,8 +353,7 @@ public class RitualBase : MonoBehaviour
     private void InitPointsBurst(int burstNumber)
     {
         // spawn burst
-        GameObject thingToSpawn = pointsBurst;
-        GameObject initialisedParticle = Instantiate(thingToSpawn, transform.position, Quaternion.Euler(Vector3.zero)) as GameObject;
+        GameObject initialisedParticle = Instantiate(pointsBurst, transform.position, Quaternion.Euler(Vector3.zero)) as GameObject;
         RectTransform scoreBar = scoreBarParent.transform.GetChild(playerID.Number).GetComponent<RectTransform>();
         // The end point is the score bar's screen position moved right by half the bar's screen
         // width, found through RectTransformToScreenSpace.

@@ -193,8 +193,7 @@ public class ScoreUI : MonoBehaviour
                 oldScorePositions[i] = newScorePositions[i];
             }
 
-            int[] intArray = gameState.Scores.ToArray();
-            float[] Fscores = System.Array.ConvertAll<int, float>(intArray, item => (float)item);
+            float[] Fscores = System.Array.ConvertAll<int, float>(gameState.Scores.ToArray(), item => item);
 
             // get the highest score and use that for lighting
             int playerScoreIndex = 0;

@@ -387,8 +387,7 @@ public class SpecialSpawnZone : SpawnZone
     /// </summary>
     void Arriving(Vector3 target, float _speed, float timeTarget)
     {       
-        Vector3 desired = Vector3.zero;
-        desired = target - transform.position;
+        Vector3 desired = target - transform.position;
                    
         velocity += desired;
 
