@@ -86,7 +86,7 @@ public class PentagrabPlayer : MonoBehaviour
         {
             cType = ControlType.Controller;
         }
-        else if (ControlUtils.KeyboardSpots < 2)
+        else if (ControlUtils.KeyboardSpots < ControlUtils.MaxKeyboardSpots)
         {
             cType = ControlType.Keyboard;
             ControlUtils.KeyboardSpots++;
@@ -134,9 +134,9 @@ public class PentagrabPlayer : MonoBehaviour
     {
         HorizontalAxis = controls.ControllerSchemes[number].Strings[0];
         VerticalAxis = controls.ControllerSchemes[number].Strings[1];
-        actionKeys[0] = controls.ControllerDashButtons[number];
-        actionKeys[1] = controls.ControllerThrowButtons[number];
-        actionKeys[2] = controls.ControllerStealButtons[number];
+        actionKeys[ButtonIndices.Dash] = controls.ControllerDashButtons[number];
+        actionKeys[ButtonIndices.Throw] = controls.ControllerThrowButtons[number];
+        actionKeys[ButtonIndices.Steal] = controls.ControllerStealButtons[number];
         Ltrigger = controls .TriggerControls[number].Strings[ButtonIndices.Dash];
         Rtrigger = controls.TriggerControls[number].Strings[ButtonIndices.Throw];
     }
