@@ -361,7 +361,7 @@ public class RoundTests
 		Assert.True(kept != null, "an item in an occupied zone stays");
 	}
 
-	// The rules behind the jobs.
+	// The rules behind the round.
 
 	[Fact]
 	public void APadMakesAControllerPlayerAndOnlyExactKeyboardDiagonalsAreNormalised()

@@ -12,7 +12,7 @@ public class SeriesTests
 	static string Tick(int i) => Obj("Check" + (i + 1)).transform.Find("Tick").GetComponent<Image>().sprite?.name;
 	static bool Shown(string name) => Host.Objects.Any(g => g.name == name && g.activeInHierarchy);
 
-	// Job 16: two rounds go into the totals, the chart shows them, and its button ends the series.
+	// Two rounds go into the totals, the chart shows them, and its button ends the series.
 	[Fact]
 	public void ASeriesAddsUpItsRoundsAndTheChartShowsTheTotalsThenGoesBackToTheMenu()
 	{
@@ -98,8 +98,8 @@ public class SeriesTests
 		Assert.True(Logged("Scene: loaded Linear(Top-Bottom)Layout"));
 	}
 
-	// Job 17: the paused panels advance on all four A presses, on S, and on the countdown; then
-	// the round resumes and counts down.
+	// The paused panels advance on all four A presses, on S, and on the countdown; then the round
+	// resumes and counts down.
 	[Fact]
 	public void WithTheTutorialPausedPanelsAdvanceOnEveryPlayersAOrSOrTheCountdownThenTheRoundStarts()
 	{

@@ -39,8 +39,8 @@ public class TutorialTests
 		.Where(i => i.Item.Type == Wants(n) && !others.Any(k => Arrow(k).activeSelf && Target(k) == i))
 		.OrderBy(i => (i.transform.position - ItemUtils.RitualBases[n].transform.position).magnitude).First();
 
-	// Job 18: arrows, locked skills, the door and the closing countdown in the tutorial; then the
-	// lobby's scoring and sabotage stages and the round.
+	// Arrows, locked skills, the door and the closing countdown in the tutorial; then the lobby's
+	// scoring and sabotage stages and the round.
 	[Fact]
 	public void TutorialGuidesEachPlayerAndCountsDownThenTheLobbyTeachesScoringAndSabotage()
 	{
