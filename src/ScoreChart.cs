@@ -160,7 +160,7 @@ public class ScoreChart : MonoBehaviour {
 
                 // Labels count up linearly, not eased, and truncate toward zero: 30 of 60 steps
                 // toward 7 shows 3.
-                barTexts[j].text = ((int)Mathf.Lerp(0, finalScores[j], (float)i / (float)steps)).ToString();
+                barTexts[j].text = ((int)Mathf.Lerp(0, finalScores[j], i / steps)).ToString();
 
             }
 

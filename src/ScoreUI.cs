@@ -140,8 +140,8 @@ public class ScoreUI : MonoBehaviour
         {
             for (int j = 0; j < transforms.Count; ++j)
             {
-                Vector3 interpScale = oldScoreScales[j] + (newScoreScales[j] - oldScoreScales[j]) * ((float)i / (float)iter);
-                Vector3 interpPosition = oldScorePositions[j] + (newScorePositions[j] - oldScorePositions[j]) * ((float)i / (float)iter);
+                Vector3 interpScale = oldScoreScales[j] + (newScoreScales[j] - oldScoreScales[j]) * ((float)i / iter);
+                Vector3 interpPosition = oldScorePositions[j] + (newScorePositions[j] - oldScorePositions[j]) * ((float)i / iter);
 
                 transforms[j].sizeDelta = new Vector2(-barWidth * (-interpScale.x + 1), 0);
                 transforms[j].position = interpPosition;
